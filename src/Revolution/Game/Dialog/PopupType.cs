@@ -1,0 +1,8 @@
+namespace Revolution.Game.Dialog
+{
+	public enum PopupType
+	{
+	  CharacterNames,
+	  LocalizationKeys
+	}
+}

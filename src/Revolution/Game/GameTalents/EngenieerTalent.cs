@@ -1,0 +1,12 @@
+using Revolution.Game.Unit;
+
+namespace Revolution.Game.GameTalents {
+    /// <summary>
+    /// Adds no stat modifiers.
+    /// </summary>
+    public class EngenieerTalent : TalentData {
+        internal override StatusSet GetModifiers(UnitController unitController) {
+            return default(StatusSet);
+        }
+    }
+}

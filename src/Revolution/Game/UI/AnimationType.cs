@@ -1,0 +1,9 @@
+namespace Revolution.Game.UI
+{
+	public enum AnimationType
+	{
+	  Journal,
+	  Infos,
+	  All
+	}
+}

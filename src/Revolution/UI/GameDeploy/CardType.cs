@@ -1,0 +1,8 @@
+namespace Revolution.UI.GameDeploy
+{
+	public enum CardType
+	{
+		Deploy,
+		Reward
+	}
+}
