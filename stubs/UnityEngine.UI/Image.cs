@@ -1,0 +1,26 @@
+// Stand-in for Unity UI (UnityEngine.UI): an Image holds its sprite and fill amount; it draws nothing.
+namespace UnityEngine.UI
+{
+    public class Image : Graphic
+    {
+        [SerializeField]
+        private Sprite m_Sprite;
+        [SerializeField]
+        private float m_FillAmount = 1f;
+
+        public Sprite sprite
+        {
+            get { return m_Sprite; }
+            set { m_Sprite = value; }
+        }
+
+        /// <summary>
+        /// Kept between 0 and 1, as Unity does.
+        /// </summary>
+        public float fillAmount
+        {
+            get { return m_FillAmount; }
+            set { m_FillAmount = Mathf.Clamp01(value); }
+        }
+    }
+}

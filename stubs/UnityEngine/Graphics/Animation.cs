@@ -1,0 +1,212 @@
+// Stand-in for the Unity engine (UnityEngine): the Animator and its controller assets. There are no
+// clips or state graphs here; the Animator keeps its parameters and a current state that a test can
+// read, and plays each state as one clip of one second of game time.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class RuntimeAnimatorController : Object
+    {
+        protected RuntimeAnimatorController()
+        {
+        }
+    }
+
+    public class AnimatorOverrideController : RuntimeAnimatorController
+    {
+        public AnimatorOverrideController()
+        {
+        }
+    }
+
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+        }
+
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+        }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        private readonly int m_NameHash;
+        private readonly float m_NormalizedTime;
+
+        internal AnimatorStateInfo(int nameHash, float normalizedTime)
+        {
+            m_NameHash = nameHash;
+            m_NormalizedTime = normalizedTime;
+        }
+
+        /// <summary>Loops played so far: 0.5 is half way through the first, 1.2 into the second.</summary>
+        public float normalizedTime
+        {
+            get { return m_NormalizedTime; }
+        }
+
+        public bool IsName(string name)
+        {
+            return Animator.StringToHash(name) == m_NameHash;
+        }
+    }
+
+    public struct AnimatorClipInfo
+    {
+    }
+
+    /// <summary>
+    /// Bools and triggers are kept by name hash. A trigger stays set (GetBool reads it as true, as
+    /// Unity's trigger parameters read) until ResetTrigger or until the animator takes it: each
+    /// frame an active, enabled animator takes the oldest set trigger and enters the state of the
+    /// same name. Play enters a state at once. A state's normalizedTime grows by one per second of
+    /// game time (Time.deltaTime); transitions are instant.
+    /// </summary>
+    public class Animator : Behaviour
+    {
+        private const float k_StateLength = 1f;
+
+        private static readonly List<Animator> s_Animators = new List<Animator>();
+
+        private readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
+        private readonly List<int> m_Triggers = new List<int>();
+        private RuntimeAnimatorController m_Controller;
+
+        [NonSerialized]
+        private int m_StateHash;
+        [NonSerialized]
+        private float m_StateTime;
+
+        static Animator()
+        {
+            EngineLoop.OnFrame += StepAll;
+            EngineLoop.OnReset += s_Animators.Clear;
+        }
+
+        public Animator()
+        {
+            s_Animators.Add(this);
+        }
+
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get { return m_Controller; }
+            set
+            {
+                // A new controller starts over: default state, parameters cleared.
+                m_Controller = value;
+                m_Bools.Clear();
+                m_Triggers.Clear();
+                m_StateHash = 0;
+                m_StateTime = 0f;
+            }
+        }
+
+        /// <summary>A stable hash of the name (32-bit FNV-1a over its UTF-16 code units).</summary>
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                uint hash = 2166136261;
+                foreach (char c in name ?? "")
+                {
+                    hash = (hash ^ (byte)c) * 16777619;
+                    hash = (hash ^ (byte)(c >> 8)) * 16777619;
+                }
+                return (int)hash;
+            }
+        }
+
+        public void SetTrigger(string name)
+        {
+            SetTrigger(StringToHash(name));
+        }
+
+        public void SetTrigger(int id)
+        {
+            if (!m_Triggers.Contains(id))
+            {
+                m_Triggers.Add(id);
+            }
+        }
+
+        public void ResetTrigger(string name)
+        {
+            m_Triggers.Remove(StringToHash(name));
+        }
+
+        public void SetBool(string name, bool value)
+        {
+            SetBool(StringToHash(name), value);
+        }
+
+        public void SetBool(int id, bool value)
+        {
+            m_Bools[id] = value;
+        }
+
+        /// <summary>A bool's value, or whether a trigger of that name is still set.</summary>
+        public bool GetBool(string name)
+        {
+            int id = StringToHash(name);
+            bool value;
+            return m_Triggers.Contains(id) || (m_Bools.TryGetValue(id, out value) && value);
+        }
+
+        /// <summary>Enters the state with this name hash from its start.</summary>
+        public void Play(int stateNameHash)
+        {
+            m_StateHash = stateNameHash;
+            m_StateTime = 0f;
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo(m_StateHash, m_StateTime / k_StateLength);
+        }
+
+        /// <summary>The current state's clip: every state plays one.</summary>
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+        {
+            return new AnimatorClipInfo[1];
+        }
+
+        public bool IsInTransition(int layerIndex)
+        {
+            return false;
+        }
+
+        private void Step(float deltaTime)
+        {
+            if (m_Triggers.Count > 0)
+            {
+                int trigger = m_Triggers[0];
+                m_Triggers.RemoveAt(0);
+                Play(trigger);
+                return;
+            }
+            m_StateTime += deltaTime;
+        }
+
+        private static void StepAll()
+        {
+            for (int i = s_Animators.Count - 1; i >= 0; i--)
+            {
+                if (s_Animators[i] == null)
+                {
+                    s_Animators.RemoveAt(i);
+                }
+            }
+            foreach (Animator animator in s_Animators.ToArray())
+            {
+                if (animator.isActiveAndEnabled)
+                {
+                    animator.Step(Time.deltaTime);
+                }
+            }
+        }
+    }
+}
