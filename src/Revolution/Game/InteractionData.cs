@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using TortaRia.Core.Messaging;
-using Revolution.Game.Audio;
 using Revolution.Game.GameActions;
 using Revolution.Game.Map;
 using Revolution.Game.Messaging.Event;
 using Revolution.Game.Unit;
 using Revolution.Game.UI;
-using Revolution.UI.Battle;
 
 namespace Revolution.Game {
     /// <summary>

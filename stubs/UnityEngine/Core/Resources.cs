@@ -138,7 +138,7 @@ namespace UnityEngine
 
         private static bool IsArt(Type type)
         {
-            foreach (string art in new[] { "Sprite", "Texture", "Texture2D", "Material", "AudioClip" })
+            foreach (string art in new[] { "Sprite", "Texture", "Texture2D", "Material", "AudioClip", "RuntimeAnimatorController", "AnimatorOverrideController" })
             {
                 if (type.Name == art && type.Namespace == "UnityEngine")
                 {

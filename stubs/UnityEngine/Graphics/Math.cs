@@ -409,30 +409,26 @@ namespace UnityEngine
         {
             get
             {
-                float m12 = 2f * (y * z - w * x);
-                float ex;
-                float ey;
-                float ez;
-                if (Math.Abs(m12) < 0.99999f)
+                double qx = x, qy = y, qz = z, qw = w;
+                double m12 = 2.0 * (qy * qz - qw * qx);
+                double m10 = 2.0 * (qx * qy + qw * qz);
+                double m11 = 1.0 - 2.0 * (qx * qx + qz * qz);
+                double cosX = Math.Sqrt(m10 * m10 + m11 * m11);
+                double ex = Math.Atan2(-m12, cosX);
+                double ey;
+                double ez;
+                if (cosX > 1e-6)
                 {
-                    float m02 = 2f * (x * z + w * y);
-                    float m22 = 1f - 2f * (x * x + y * y);
-                    float m10 = 2f * (x * y + w * z);
-                    float m11 = 1f - 2f * (x * x + z * z);
-                    ex = (float)Math.Asin(-m12);
-                    ey = (float)Math.Atan2(m02, m22);
-                    ez = (float)Math.Atan2(m10, m11);
+                    ey = Math.Atan2(2.0 * (qx * qz + qw * qy), 1.0 - 2.0 * (qx * qx + qy * qy));
+                    ez = Math.Atan2(m10, m11);
                 }
                 else
                 {
                     // Looking straight up or down: z is folded into y.
-                    float m00 = 1f - 2f * (y * y + z * z);
-                    float m20 = 2f * (x * z - w * y);
-                    ex = m12 < 0f ? (float)Math.PI * 0.5f : -(float)Math.PI * 0.5f;
-                    ey = (float)Math.Atan2(-m20, m00);
-                    ez = 0f;
+                    ey = Math.Atan2(-2.0 * (qx * qz - qw * qy), 1.0 - 2.0 * (qy * qy + qz * qz));
+                    ez = 0.0;
                 }
-                return new Vector3(WrapDegrees(ex * Mathf.Rad2Deg), WrapDegrees(ey * Mathf.Rad2Deg), WrapDegrees(ez * Mathf.Rad2Deg));
+                return new Vector3(WrapDegrees(ex), WrapDegrees(ey), WrapDegrees(ez));
             }
         }
 
@@ -551,9 +547,9 @@ namespace UnityEngine
             return Normalize(q);
         }
 
-        private static float WrapDegrees(float degrees)
+        private static float WrapDegrees(double radians)
         {
-            float d = Mathf.Repeat(degrees, 360f);
+            float d = Mathf.Repeat((float)(radians * (180.0 / Math.PI)), 360f);
             // Values a hair below 360 are shown as 0, as Unity does.
             return d > 359.9999f ? 0f : d;
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Revolution.Game.Map;
-using Revolution.Game.Player;
 using Revolution.Game.Unit;
 using UnityEngine;
 

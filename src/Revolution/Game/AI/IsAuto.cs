@@ -1,4 +1,3 @@
-using Revolution.Game.Logic;
 using Revolution.Game.Map;
 using Revolution.Game.Unit;
 using UnityEngine;

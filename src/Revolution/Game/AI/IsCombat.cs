@@ -1,7 +1,6 @@
 using Revolution.Game.Map;
 using UnityEngine;
 using System.Collections.Generic;
-using Revolution.Game.Logic;
 using Revolution.Game.Unit;
 
 namespace Revolution.Game.AI

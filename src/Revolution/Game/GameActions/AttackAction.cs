@@ -9,7 +9,6 @@ using TortaRia.Core.Messaging.EventSystem;
 using Revolution.UI.GameCombat;
 using Revolution.Game.Map;
 using Revolution.Game.UI;
-using Revolution.Audio;
 
 namespace Revolution.Game.GameActions
 {

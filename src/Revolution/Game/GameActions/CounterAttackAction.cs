@@ -76,7 +76,7 @@ namespace Revolution.Game.GameActions
 
                 //PLAY FEEDBACK NUMBER
                 UIFeedbackType feedbackType =
-                    interactionData.m_BattleDataReceiver.m_DamageInformation.m_HasCritical ? UIFeedbackType.COUNTER_CRITICAL : UIFeedbackType.COUNTER_DAMAGE;
+                    interactionData.m_BattleDataReceiver.m_DamageInformation.m_HasCritical ? UIFeedbackType.CRITICAL_COUNTER : UIFeedbackType.COUNTER;
 
                 UIFeedbackData data =
                     new UIFeedbackData(interactionData.m_BattleDataReceiver.m_DamageInformation.m_Damage.ToString(), feedbackType);

@@ -3,25 +3,19 @@ using System.Collections;
 using System.Collections.Generic;
 using TortaRia.Core;
 using TortaRia.Core.Messaging;
-using TortaRia.Core.Main;
-using TortaRia.Core.Main.SinglePage;
 using TortaRia.Core.Messaging.EventSystem;
 using Revolution.Core;
 using Revolution.Game.Dialog;
 using Revolution.Game.GameCombat.Turns;
 using Revolution.Game.Info;
-using Revolution.Game.MemoryMessaging;
 using Revolution.Game.Messaging;
-using Revolution.Game.Resources;
 using Revolution.Game.Team;
-using Revolution.Game.Translate;
 using Revolution.Game.UI;
 using Revolution.Game.Unit;
 using Revolution.Game.Map;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
-using Logger = TortaRia.Core.Debugger.Logger;
 #pragma warning disable 649
 
 namespace Revolution.Game.GameMenu
@@ -280,7 +274,7 @@ namespace Revolution.Game.GameMenu
 
         #region MESSAGE
 
-        public bool IsRetakeMission { get { return m_MissionInfo.m_MissionState == MissionSelection.MissionState.RETAKE; } }
+        public bool IsRetakeMission { get { return m_MissionInfo.m_MissionState == Revolution.Game.MissionSelection.MissionState.RETAKE; } }
 
         internal override void RegisterMessages()
         {
@@ -871,9 +865,9 @@ namespace Revolution.Game.GameMenu
                     var missions = PlayerInfo.CurrentPhase.m_MissionsInfo;
                     for (int i = 0; i < missions.Length; i++)
                     {
-                        if (missions[i].m_MissionState == MissionSelection.MissionState.AVAILABLE)
+                        if (missions[i].m_MissionState == Revolution.Game.MissionSelection.MissionState.AVAILABLE)
                         {
-                            missions[i].m_MissionState = MissionSelection.MissionState.BLOCKED;
+                            missions[i].m_MissionState = Revolution.Game.MissionSelection.MissionState.BLOCKED;
                         }
                     }
                     for (int i = 0; i < m_MissionInfo.m_Data.m_MissionsToEnable.Length; i++)
@@ -882,13 +876,13 @@ namespace Revolution.Game.GameMenu
                         var currentMissionInfo = missions[currentIndex];
                         // Only BLOCKED missions are re-enabled, so DONE or RETAKE missions named
                         // in m_MissionsToEnable keep their state.
-                        if (currentMissionInfo.m_MissionState == MissionSelection.MissionState.BLOCKED)
+                        if (currentMissionInfo.m_MissionState == Revolution.Game.MissionSelection.MissionState.BLOCKED)
                         {
-                            missions[m_MissionInfo.m_Data.m_MissionsToEnable[i]].m_MissionState = MissionSelection.MissionState.AVAILABLE;
+                            missions[m_MissionInfo.m_Data.m_MissionsToEnable[i]].m_MissionState = Revolution.Game.MissionSelection.MissionState.AVAILABLE;
                         }
                     }
                 }
-                m_MissionInfo.m_MissionState = MissionSelection.MissionState.DONE;
+                m_MissionInfo.m_MissionState = Revolution.Game.MissionSelection.MissionState.DONE;
                 m_CombatHUD.ShowVictory(m_MissionInfo, PlayerInfo, true);
                 var info = m_GameEntity.m_SaveManager.CurrentSaveSlot;
                 GameManager.Instance.Analytics.StageWin(m_MissionInfo, PlayerInfo, IsRetakeMission, m_PlayerController.AllUnitsAlive);
@@ -992,12 +986,12 @@ namespace Revolution.Game.GameMenu
                 {
                     int actData = mission.m_Data.m_ActData.m_ActNumber - 1;
 
-                    if (mission.m_MissionState != MissionSelection.MissionState.DONE)
+                    if (mission.m_MissionState != Revolution.Game.MissionSelection.MissionState.DONE)
                     {
                         // In completionist mode RETAKE counts as unfinished. In normal mode only
                         // missions that are neither DONE nor RETAKE count, so a mission with a
                         // pending retake still counts as cleared for its act.
-                        if (completionist || mission.m_MissionState != MissionSelection.MissionState.RETAKE)
+                        if (completionist || mission.m_MissionState != Revolution.Game.MissionSelection.MissionState.RETAKE)
                             remainingMissions[actData]++;
                     }
                 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using TortaRia.Core;
 using TortaRia.Core.Messaging;
 using TortaRia.Core.Messaging.EventSystem;
+using TortaRia.UI;
 using I2.Loc;
 using Revolution.Core;
 using Revolution.Game.Cinematics;

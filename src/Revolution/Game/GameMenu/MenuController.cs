@@ -6,7 +6,6 @@ using Revolution.Game.Info;
 using Revolution.Game.Messaging;
 using Revolution.Game.Messaging.Event;
 using Revolution.Game.UI;
-using Revolution.UI.MainMenu;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using DG.Tweening;
 using Revolution.Core;
-using Revolution.Core.InputHandler;
+using static Revolution.Core.InputHandler;
 
 namespace Revolution.Game.Map
 {

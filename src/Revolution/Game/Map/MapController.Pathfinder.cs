@@ -281,8 +281,8 @@ namespace Revolution.Game.Map
             List<TileController> moveSelection = m_PathFinder.GetCurrentMoveSelection();
             List<TileController> reachSelection = m_PathFinder.GetCurrentReachSelection();
 
-            int moveValue = unitInfo.CurrentStatus.m_Move;
-            int reachValue = unitInfo.CurrentStatus.m_Reach;
+            int moveValue = (int)unitInfo.CurrentStatus.m_Move;
+            int reachValue = (int)unitInfo.CurrentStatus.m_Reach;
             StartCoroutine(ClearDisplayTiles(moveSelection, () =>
             {
                 StartCoroutine(ClearDisplayTiles(reachSelection, () =>
@@ -312,8 +312,8 @@ namespace Revolution.Game.Map
             List<TileController> moveSelection = m_PathFinder.GetCurrentMoveSelection();
             List<TileController> reachSelection = m_PathFinder.GetCurrentReachSelection();
 
-            int moveValue = unitInfo.CurrentStatus.m_Move;
-            int reachValue = unitInfo.CurrentStatus.m_Reach;
+            int moveValue = (int)unitInfo.CurrentStatus.m_Move;
+            int reachValue = (int)unitInfo.CurrentStatus.m_Reach;
             StartCoroutine(ClearDisplayTiles(moveSelection, () =>
             {
                 StartCoroutine(ClearDisplayTiles(reachSelection, () =>
@@ -344,7 +344,7 @@ namespace Revolution.Game.Map
             List<TileController> moveSelection = m_PathFinder.GetCurrentMoveSelection();
             List<TileController> reachSelection = m_PathFinder.GetCurrentReachSelection();
 
-            int reachValue = unitInfo.CurrentStatus.m_Reach;
+            int reachValue = (int)unitInfo.CurrentStatus.m_Reach;
             this.StartCoroutine(ClearDisplayTiles(moveSelection, () =>
             {
                 StartCoroutine(ClearDisplayTiles(reachSelection, () =>

@@ -1,4 +1,3 @@
-using Revolution.UI.GameMap;
 using UnityEngine;
 
 namespace Revolution.Game.Map

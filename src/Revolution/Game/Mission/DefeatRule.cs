@@ -1,6 +1,5 @@
 using Revolution.Game.GameMenu;
 using Revolution.Game.Data;
-using Revolution.Game.Entity;
 using Revolution.Game.Data.Mission;
 
 namespace Revolution.Game.Mission

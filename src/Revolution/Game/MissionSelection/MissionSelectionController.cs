@@ -1,8 +1,6 @@
 using TortaRia.Core;
 using TortaRia.Core.Messaging;
 using TortaRia.Core.Messaging.EventSystem;
-using Revolution.Game.Combat;
-using Revolution.Game.Common;
 using Revolution.Game.Data;
 using Revolution.Game.Dialog;
 using Revolution.Game.Info;

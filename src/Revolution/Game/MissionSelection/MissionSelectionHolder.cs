@@ -1,7 +1,4 @@
-using TortaRia.Core.Components;
-using TortaRia.Core.Extensions;
 using DarkTonic.MasterAudio;
-using Revolution.Game.Combat;
 using Revolution.Game.Retake;
 using System;
 using TMPro;

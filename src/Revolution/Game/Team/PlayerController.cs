@@ -5,7 +5,6 @@ namespace Revolution.Game.Team
     using TortaRia.Core;
     using TortaRia.Core.Messaging;
     using TortaRia.Core.Messaging.EventSystem;
-    using Revolution.Data;
     using Revolution.Game.GameMenu;
     using Revolution.Game.Map;
     using Revolution.Game.Messaging;

@@ -2,7 +2,6 @@ using UnityEngine;
 using Revolution.Game.Unit;
 using Revolution.Game.Map;
 using UnityEngine.SceneManagement;
-using Revolution.Game.Attributes;
 using Revolution.Game.GameMenu;
 
 namespace Revolution.Game.UI

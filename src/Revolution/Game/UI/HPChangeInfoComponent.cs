@@ -95,7 +95,7 @@ namespace Revolution.Game.UI
             m_ReceiverPilotData = new AttackData(data.m_Receiver.m_UnitInTile.m_UnitInfo.m_PilotInfo);
 
             GameRules.CalculateDamage(out DamageInformation attackInformation, m_PerformerData, m_ReceiverData, m_ReceiverPilotData,
-                 data.m_Performer.DamageType, data.m_IsHitPilot);
+                 data.m_Performer.DamageType, data.m_IsHitPilot, false, false);
 
             return attackInformation;
         }
@@ -109,7 +109,7 @@ namespace Revolution.Game.UI
             m_ReceiverData.m_HP -= attackInformation.m_Damage;
             m_ReceiverData.CalcHpPercent();
             GameRules.CalculateDamage(out DamageInformation counterAttackInformation, m_ReceiverData, m_PerformerData, m_PerformerPilotData,
-                        data.m_Receiver.m_UnitInTile.DamageType, data.m_IsHitPilot, true);
+                        data.m_Receiver.m_UnitInTile.DamageType, data.m_IsHitPilot, true, false);
 
             return counterAttackInformation;
         }

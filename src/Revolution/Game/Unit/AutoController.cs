@@ -9,7 +9,6 @@ namespace Revolution.Game.Unit
     using Revolution.Game.Map;
     using Revolution.Game.Messaging;
     using Revolution.Game.UI;
-    using Revolution.Game.Util;
     using TMPro;
     using UnityEngine;
 

@@ -3,7 +3,6 @@ namespace Revolution.Game.Unit
     using System;
     using TortaRia.Core.GenericStateMachine;
     using I2.Loc;
-    using Revolution.Game.Asset;
     using TMPro;
     using UnityEngine;
 

@@ -3,7 +3,6 @@ namespace Revolution.Game.Unit
     using TortaRia.Core.GenericStateMachine;
     using Revolution.Game.Map;
     using Revolution.Game.Unit;
-    using Revolution.Game.Util;
     using UnityEngine;
 
     /// <summary>

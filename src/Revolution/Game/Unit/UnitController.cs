@@ -8,7 +8,6 @@ using Revolution.Game.UI;
 using I2.Loc;
 using TMPro;
 using Revolution.Game.AI;
-using Revolution.Game.Utils;
 
 namespace Revolution.Game.Unit
 {

@@ -1,4 +1,3 @@
-using TortaRia.Databases;
 using Revolution.Game.GameActions;
 using Revolution.Game.GameLayers;
 using Revolution.Game.GameTalents;

@@ -4,7 +4,6 @@ using System.Text;
 
 using DarkTonic.MasterAudio;
 
-using Lorvolix.Tool.Input;
 
 using I2.Loc;
 
@@ -12,12 +11,10 @@ using Revolution.Game;
 using Revolution.Game.Data;
 using Revolution.Game.GameMenu;
 using Revolution.Game.Info;
-using Revolution.Game.MI;
 using Revolution.Game.SaveSystem;
 using Revolution.Game.UI;
 using Revolution.Game.Unit;
 
-using Titanium2D.Core;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,7 @@ using TortaRia.UI;
 using DarkTonic.MasterAudio;
 using I2.Loc;
 using Revolution.Game;
-using Revolution.Game.AdManager;
+using static Revolution.Game.AdManager;
 using Revolution.Game.Info;
 using Revolution.Game.Rewards;
 using Revolution.Game.Unit;
@@ -177,12 +177,12 @@ namespace Revolution.UI.GameCombat
                         // PlayerInfo.
                         GameManager.Instance.SaveManager.SaveSlotData();
 
-                        foreach (var unit in rewards.m_First)
+                        foreach (var unit in rewards.Item1)
                         {
                             m_UnitReportController.AddCard(unit, true);
                         }
 
-                        m_UnitReportController.UpdateCP(rewards.m_Second);
+                        m_UnitReportController.UpdateCP(rewards.Item2);
                         m_UnitReportController.HideAdRequest();
                         GameManager.Instance.Analytics.FinishedAd(m_CombatHUDController.m_CombatController.Mission, playerInfo, adSeen.m_SeenTimes);
                         break;

@@ -1,4 +1,3 @@
-using Assets.Revolution.Scripts.Game.GameManager;
 using Revolution.Game.GameMenu;
 using Revolution.Game.Unit;
 using Revolution.UI.GameMenu;

@@ -1,9 +1,7 @@
-using Assets.Revolution.Scripts.Game.GameManager;
 using Revolution.Game.GameMenu;
 using Revolution.Game.Info;
 using Revolution.Game.Unit;
 using Revolution.UI.GameMenu;
-using RevolutionSDK.ObjectPooling;
 using System;
 using System.Collections.Generic;
 using System.Linq;

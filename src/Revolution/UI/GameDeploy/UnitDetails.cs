@@ -1,6 +1,4 @@
-using TortaRia.Core.Extensions;
 using Revolution.Game;
-using Revolution.Game.Data.Unit;
 using Revolution.Game.Unit;
 using TMPro;
 using UnityEngine;

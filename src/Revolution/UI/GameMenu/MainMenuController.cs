@@ -1,4 +1,3 @@
-using Revolution.Core.Audio;
 using Revolution.Game;
 using UnityEngine;
 using UnityEngine.UI;
