@@ -1,5 +1,6 @@
 // The start: does the Unity player's part and no more. It sets the data folder, loads the boot
-// scene and runs frames until the game quits or the given number of frames has run.
+// scene and runs frames until the game quits or the given number of frames has run. It exits
+// with 1 when a callback of the game threw.
 using System;
 using System.IO;
 using UnityEngine;
@@ -23,7 +24,7 @@ namespace Revolution.Host
             }
 
             Debug.Log("Stopped after " + EngineLoop.FrameCount + " frames in scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            return 0;
+            return EngineLoop.Exceptions.Count == 0 ? 0 : 1;
         }
     }
 }

@@ -237,7 +237,17 @@ namespace UnityEngine
                     co.m_Stack.Pop();
                     continue;
                 }
-                if (!top.MoveNext())
+                bool moved;
+                try
+                {
+                    moved = top.MoveNext();
+                }
+                catch (Exception ex)
+                {
+                    EngineLoop.Report(ex);
+                    break;
+                }
+                if (!moved)
                 {
                     co.m_Stack.Pop();
                     continue;

@@ -25,6 +25,12 @@ namespace UnityEngine
 
         public static int FrameCount { get; private set; }
 
+        /// <summary>
+        /// What the game's callbacks threw. As in Unity, an exception is logged and the frame goes
+        /// on; tests read this list.
+        /// </summary>
+        public static readonly List<Exception> Exceptions = new List<Exception>();
+
         #region Driving frames
 
         public static void Step(float deltaTime = 1f / 60f)
@@ -108,6 +114,7 @@ namespace UnityEngine
             s_DestroyQueue.Clear();
             s_SceneBuilders.Clear();
             s_Deferred = null;
+            Exceptions.Clear();
             FrameCount = 0;
             Coroutines.Clear();
             Time.Reset();
@@ -330,6 +337,12 @@ namespace UnityEngine
             }
         }
 
+        internal static void Report(Exception ex)
+        {
+            Exceptions.Add(ex);
+            Debug.LogException(ex);
+        }
+
         internal static MethodInfo FindMessage(Type type, string message)
         {
             Dictionary<string, MethodInfo> byName;
@@ -363,7 +376,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException ex)
             {
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+                Report(ex.InnerException);
                 return null;
             }
         }
