@@ -179,7 +179,8 @@ namespace UnityEngine
         {
             if (type.IsArray)
             {
-                return IsSerializable(type.GetElementType());
+                // Unity serializes one-dimensional arrays only.
+                return type.GetArrayRank() == 1 && IsSerializable(type.GetElementType());
             }
             if (type.IsGenericType)
             {

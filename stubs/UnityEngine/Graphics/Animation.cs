@@ -63,7 +63,8 @@ namespace UnityEngine
     /// Unity's trigger parameters read) until ResetTrigger or until the animator takes it: each
     /// frame an active, enabled animator takes the oldest set trigger and enters the state of the
     /// same name. Play enters a state at once. A state's normalizedTime grows by one per second of
-    /// game time (Time.deltaTime); transitions are instant.
+    /// game time (Time.deltaTime); transitions are instant. Entering and leaving a state call the
+    /// StateMachineBehaviours attached to it.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -73,6 +74,8 @@ namespace UnityEngine
 
         private readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
         private readonly List<int> m_Triggers = new List<int>();
+        private readonly Dictionary<int, List<StateMachineBehaviour>> m_StateBehaviours = new Dictionary<int, List<StateMachineBehaviour>>();
+        private readonly Dictionary<int, int> m_ExitTransitions = new Dictionary<int, int>();
         private RuntimeAnimatorController m_Controller;
 
         [NonSerialized]
@@ -156,11 +159,66 @@ namespace UnityEngine
             return m_Triggers.Contains(id) || (m_Bools.TryGetValue(id, out value) && value);
         }
 
-        /// <summary>Enters the state with this name hash from its start.</summary>
+        /// <summary>
+        /// Enters the state with this name hash from its start: the behaviours of the state left get
+        /// OnStateExit, those of the state entered OnStateEnter.
+        /// </summary>
         public void Play(int stateNameHash)
         {
+            CallBehaviours(false);
             m_StateHash = stateNameHash;
             m_StateTime = 0f;
+            CallBehaviours(true);
+        }
+
+        /// <summary>
+        /// Not Unity API (the controller asset holds this): attaches a behaviour to the named state.
+        /// </summary>
+        public void AddStateBehaviour(string stateName, StateMachineBehaviour behaviour)
+        {
+            int hash = StringToHash(stateName);
+            if (!m_StateBehaviours.ContainsKey(hash))
+            {
+                m_StateBehaviours[hash] = new List<StateMachineBehaviour>();
+            }
+            m_StateBehaviours[hash].Add(behaviour);
+        }
+
+        /// <summary>
+        /// Not Unity API (the controller asset holds this): a transition with exit time, so the state
+        /// named from moves on to the state named to when its clip ends.
+        /// </summary>
+        public void AddExitTransition(string from, string to)
+        {
+            m_ExitTransitions[StringToHash(from)] = StringToHash(to);
+        }
+
+        private void CallBehaviours(bool enter)
+        {
+            List<StateMachineBehaviour> behaviours;
+            if (!m_StateBehaviours.TryGetValue(m_StateHash, out behaviours))
+            {
+                return;
+            }
+            AnimatorStateInfo info = GetCurrentAnimatorStateInfo(0);
+            foreach (StateMachineBehaviour behaviour in behaviours.ToArray())
+            {
+                try
+                {
+                    if (enter)
+                    {
+                        behaviour.OnStateEnter(this, info, 0);
+                    }
+                    else
+                    {
+                        behaviour.OnStateExit(this, info, 0);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    EngineLoop.Report(ex);
+                }
+            }
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -189,6 +247,11 @@ namespace UnityEngine
                 return;
             }
             m_StateTime += deltaTime;
+            int next;
+            if (m_StateTime >= k_StateLength && m_ExitTransitions.TryGetValue(m_StateHash, out next))
+            {
+                Play(next);
+            }
         }
 
         private static void StepAll()

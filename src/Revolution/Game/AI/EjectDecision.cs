@@ -8,7 +8,7 @@ namespace Revolution.Game.AI
 		public EjectDecision() { }
 
 		/// <summary>
-		/// Needs an action with cost; the type returned is the decision itself, not an action type.
+		/// Needs an action with cost.
 		/// </summary>
 		public override float EvaluateScore(Intelligence intelligence, TileController[] possibleTargets, bool debug)
 		{
@@ -20,7 +20,7 @@ namespace Revolution.Game.AI
 
 		public override Type GetDecisionType()
 		{
-			return typeof(EjectDecision);
+			return typeof(Game.GameActions.EjectAction);
 		}
 	}
 }

@@ -141,7 +141,7 @@ namespace Revolution.Game.Rewards {
                         RewardUnitLevel unitLevel = m_UnitsLevelToSort[index];
 
                         playerInfo.AddUnit(unitLevel.m_Level, unitRole.m_Role, unitRole.m_Team);
-                        idList.RemoveAt(i);
+                        idList[randomIndex] = idList[i];
                     }
                 }
             }

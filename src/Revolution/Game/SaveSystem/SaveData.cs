@@ -46,8 +46,10 @@ namespace Revolution.Game.SaveSystem
         {
             if (m_Data.Contains(key))
             {
-                // The cast throws if the stored value is not a T, for example when the same key is
-                // read back as a different type.
+                // Read back from disk the value is a JSON token: it is made a T and stored back, so
+                // later binds share the same object.
+                if (m_Data[key] is Newtonsoft.Json.Linq.JToken)
+                    m_Data[key] = ((Newtonsoft.Json.Linq.JToken)m_Data[key]).ToObject<T>(Newtonsoft.Json.JsonSerializer.Create(TortaRia.Core.Save.SaveLoad.Settings));
                 return (T)m_Data[key];
             }
             // A missing key gives a fresh default instance, and that instance is not stored.

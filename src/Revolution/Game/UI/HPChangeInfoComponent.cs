@@ -61,22 +61,22 @@ namespace Revolution.Game.UI
             }
 
             /* Color light*/
-            m_LifeAfter.color = m_NeutralColor;
+            m_LifeBefore.color = m_NeutralColor;
 
             if (newHP > currentHP)
             {
-                m_LifeBefore.color = m_UpColor;
+                m_LifeAfter.color = m_UpColor;
             }
             else if (newHP < currentHP)
             {
-                m_LifeBefore.color = m_DownColor;
+                m_LifeAfter.color = m_DownColor;
             }
             else
             {
-                m_LifeBefore.color = m_NeutralColor;
+                m_LifeAfter.color = m_NeutralColor;
             }
-            m_LifeAfter.SetText(currentHP.ToString());
-            m_LifeBefore.SetText(newHP.ToString());
+            m_LifeBefore.SetText(currentHP.ToString());
+            m_LifeAfter.SetText(newHP.ToString());
         }
 
         /// <summary>

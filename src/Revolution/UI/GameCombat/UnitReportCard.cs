@@ -47,6 +47,7 @@ namespace Revolution.UI.GameCombat
             m_RoleImage.sprite = info.m_Data.m_ClassSprite;
 
             m_NewStamp.SetActive(info.m_IsNew);
+            GetComponent<Button>().onClick.AddListener(ExpandCard);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.IO;
 using System;
 using System.Text;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace TortaRia.Core.Save
 {
@@ -25,7 +26,7 @@ namespace TortaRia.Core.Save
             // "/data/" + "slot1.save" gives "/data/slot1.save".
             string fullPath = m_SavePath + m_SaveFilename;
 
-            string json = JsonConvert.SerializeObject(data);
+            string json = JsonConvert.SerializeObject(data, Settings);
 
             File.WriteAllText(fullPath, json);
         }
@@ -48,7 +49,7 @@ namespace TortaRia.Core.Save
             {
                 string json = File.ReadAllText(fullPath);
 
-                T t = JsonConvert.DeserializeObject<T>(json);
+                T t = JsonConvert.DeserializeObject<T>(json, Settings);
 
                 return t;
             }
@@ -87,6 +88,12 @@ namespace TortaRia.Core.Save
         }
 
         private static string m_SaveFilename = "game.save";
+
+        /// <summary>
+        /// The saved classes are [Serializable]: all their fields are kept, private ones too, but
+        /// not those marked [NonSerialized].
+        /// </summary>
+        public static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { ContractResolver = new DefaultContractResolver { IgnoreSerializableAttribute = false } };
 
         /// <summary>
         /// The default directory ends with "/" to fit the concatenation above.
