@@ -42,7 +42,7 @@ namespace Revolution.Host
                 EncyclopediaManager encyclopedia = SceneBuilder.Add<EncyclopediaManager>(boot);
                 SceneBuilder.Set(encyclopedia, "m_Encyclopedia", ScriptableObject.CreateInstance<Encyclopedia>());
                 EncyclopediaUI encyclopediaUI = SceneBuilder.Prefab<EncyclopediaUI>("EncyclopediaUI");
-                encyclopediaUI.m_ListEntryButton = SceneBuilder.Prefab<EncyclopediaMenuButton>("EncyclopediaButton");
+                encyclopediaUI.m_ListEntryButton = SceneBuilder.Create<EncyclopediaMenuButton>("EncyclopediaButton", encyclopediaUI.m_ListContainer);
                 SceneBuilder.Set(encyclopedia, "m_EncyclopediaUIPrefab", encyclopediaUI);
 
                 ShopController shop = SceneBuilder.Add<ShopController>(boot);

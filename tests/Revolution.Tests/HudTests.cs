@@ -222,8 +222,7 @@ namespace Revolution.Tests
     {
         /// <summary>
         /// Boots with the given entries in the encyclopedia asset (each with a sprite and the
-        /// terms "&lt;id&gt;_title"/"&lt;id&gt;_text"), the list's button template inside the screen's list
-        /// as in its prefab, slot 0 loaded and the menu scene open.
+        /// terms "&lt;id&gt;_title"/"&lt;id&gt;_text"), slot 0 loaded and the menu scene open.
         /// </summary>
         public static EncyclopediaManager BootWithEncyclopedia(params Entries[] ids)
         {
@@ -243,8 +242,6 @@ namespace Revolution.Tests
                         m_Image = Resources.Load<Sprite>(id.ToString())
                     });
                 }
-                EncyclopediaUI screen = (EncyclopediaUI)SceneBuilder.Get(manager, "m_EncyclopediaUIPrefab");
-                screen.m_ListEntryButton = SceneBuilder.Create<EncyclopediaMenuButton>("EncyclopediaButton", screen.m_ListContainer);
             });
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "SCN_Menu", 30));
             gameManager.m_SaveManager.LoadSlotData(0);
