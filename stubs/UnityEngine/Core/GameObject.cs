@@ -49,11 +49,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public Scene scene
-        {
-            get { return new Scene(transform.root.gameObject.m_Scene); }
-        }
-
         public bool CompareTag(string t)
         {
             return tag == t;
@@ -234,19 +229,6 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null)
-                {
-                    return c;
-                }
-            }
-            return default(T);
-        }
-
         #endregion
 
         #region Find
@@ -256,18 +238,6 @@ namespace UnityEngine
             foreach (GameObject go in EngineLoop.AllSceneGameObjects())
             {
                 if (go.activeInHierarchy && (go.name == name || go.transform.GetPath().EndsWith("/" + name)))
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in EngineLoop.AllSceneGameObjects())
-            {
-                if (go.activeInHierarchy && go.tag == tag)
                 {
                     return go;
                 }

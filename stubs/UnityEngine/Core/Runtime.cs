@@ -33,11 +33,6 @@ namespace UnityEngine
             LogWarning(message);
         }
 
-        public static void LogWarningFormat(string format, params object[] args)
-        {
-            LogWarning(string.Format(format, args));
-        }
-
         public static void LogError(object message)
         {
             Console.WriteLine("Error: " + message);
@@ -57,13 +52,6 @@ namespace UnityEngine
         {
             Console.WriteLine("Exception: " + exception);
         }
-    }
-
-    public enum RuntimePlatform
-    {
-        LinuxPlayer,
-        Android,
-        IPhonePlayer
     }
 
     public static class Application
@@ -96,13 +84,6 @@ namespace UnityEngine
 
         public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
-        public static RuntimePlatform platform
-        {
-            get { return RuntimePlatform.LinuxPlayer; }
-        }
-
-        public static string version { get; set; } = "1.0";
-
         /// <summary>Set by Quit; the host's loop ends on it.</summary>
         public static bool IsQuitting { get; private set; }
 
@@ -113,11 +94,6 @@ namespace UnityEngine
                 IsQuitting = true;
                 EngineLoop.CallOnAll("OnApplicationQuit");
             }
-        }
-
-        public static void OpenURL(string url)
-        {
-            Debug.Log("OpenURL " + url);
         }
 
         internal static void Reset()
@@ -135,9 +111,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        Escape = 27,
-        Space = 32,
-        Return = 13
+        Escape = 27
     }
 
     /// <summary>The pointer, axes, buttons and keys that the host or a test sets.</summary>
@@ -231,16 +205,6 @@ namespace UnityEngine
         public static bool GetButtonUp(string buttonName)
         {
             return !s_FrameButtons.Contains(buttonName) && s_PreviousButtons.Contains(buttonName);
-        }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return s_FrameKeys.Contains(key);
-        }
-
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return s_FrameKeys.Contains(key) && !s_PreviousKeys.Contains(key);
         }
 
         public static bool GetKeyUp(KeyCode key)

@@ -18,10 +18,6 @@ namespace UnityEngine
 
         public float progress { get; internal set; }
 
-        public bool allowSceneActivation { get; set; } = true;
-
-        public event Action<AsyncOperation> completed;
-
         internal void Complete()
         {
             if (m_OnComplete != null)
@@ -30,10 +26,6 @@ namespace UnityEngine
             }
             progress = 1f;
             m_IsDone = true;
-            if (completed != null)
-            {
-                completed(this);
-            }
         }
     }
 }
@@ -44,12 +36,6 @@ namespace UnityEngine.SceneManagement
     {
         public string m_Name;
         public readonly List<GameObject> m_Roots = new List<GameObject>();
-    }
-
-    public enum LoadSceneMode
-    {
-        Single,
-        Additive
     }
 
     public struct Scene
@@ -66,16 +52,6 @@ namespace UnityEngine.SceneManagement
             get { return m_Data != null ? m_Data.m_Name : null; }
         }
 
-        public bool isLoaded
-        {
-            get { return m_Data != null && SceneManager.LoadedScenes().Contains(m_Data); }
-        }
-
-        public bool IsValid()
-        {
-            return m_Data != null;
-        }
-
         public GameObject[] GetRootGameObjects()
         {
             return m_Data != null ? m_Data.m_Roots.ToArray() : new GameObject[0];
@@ -89,8 +65,6 @@ namespace UnityEngine.SceneManagement
         private static SceneData s_Active = new SceneData { m_Name = "" };
         private static SceneData s_DontDestroy = new SceneData { m_Name = "DontDestroyOnLoad" };
         private static readonly List<AsyncOperation> s_Pending = new List<AsyncOperation>();
-
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         internal static SceneData ActiveSceneData
         {
@@ -142,10 +116,6 @@ namespace UnityEngine.SceneManagement
             s_Active = new SceneData { m_Name = sceneName };
             Time.MarkLevelLoad();
             EngineLoop.Build(build);
-            if (sceneLoaded != null)
-            {
-                sceneLoaded(new Scene(s_Active), LoadSceneMode.Single);
-            }
         }
 
         internal static void ProcessPendingLoads()
@@ -157,7 +127,7 @@ namespace UnityEngine.SceneManagement
                     op.m_FramesLeft--;
                     op.progress = 0.9f * (LOAD_FRAMES - op.m_FramesLeft) / LOAD_FRAMES;
                 }
-                else if (op.allowSceneActivation)
+                else
                 {
                     s_Pending.Remove(op);
                     op.Complete();
@@ -170,7 +140,6 @@ namespace UnityEngine.SceneManagement
             s_Pending.Clear();
             s_Active = new SceneData { m_Name = "" };
             s_DontDestroy = new SceneData { m_Name = "DontDestroyOnLoad" };
-            sceneLoaded = null;
         }
     }
 }

@@ -7,15 +7,10 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup
-        {
-            get { return unscaledTime; }
-        }
         public static float timeSinceLevelLoad
         {
             get { return time - s_LevelLoadTime; }
         }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
