@@ -13,6 +13,8 @@
 //   setup.ExtraData (UnitData the library must also know, e.g. the auto of a boarding pilot's team)
 //   setup.Goal / setup.Retake (+ setup.RetakeRules) / setup.Intro (camera path points) /
 //   setup.Configure (last touch on the mission scene, run inside its build)
+//   setup.Controller = typeof(CombatControllerFinalBoss)  (the scene's combat controller; default CombatController)
+//   spec.Controller = typeof(OsoController)  (a unit prefab's controller other than its kind's, e.g. the Oso auto)
 //   CombatScene.Battle b = CombatScene.Start(setup);
 //       Boot.Start + menu, libraries (units, talents, teams, map materials), unit prefabs registered
 //       with EngineLoop.RegisterResource and listed in the PoolManager, PlayerInfo in slot 0 with
@@ -88,6 +90,8 @@ namespace Revolution.Tests
             public DecisionMaker[] Decisions;
             /// <summary>Action types; each becomes one GameAction asset (shared by same-type units of this data).</summary>
             public List<Type> Actions = new List<Type> { typeof(MoveAction), typeof(AttackAction), typeof(CounterAttackAction), typeof(WaitAction), typeof(CancelAction) };
+            /// <summary>The prefab's controller when not its kind's own (e.g. typeof(OsoController) for an Auto).</summary>
+            public Type Controller;
             public UnitSpec With(Action<UnitSpec> change) { change(this); return this; }
         }
 
@@ -141,6 +145,8 @@ namespace Revolution.Tests
             public List<UnitSpec> ExtraData = new List<UnitSpec>();
             public bool RunToPlayerTurn = true;
             public Action Configure;
+            /// <summary>The scene's combat controller: CombatController or one of its special-level subclasses.</summary>
+            public Type Controller = typeof(CombatController);
         }
 
         public class Battle
@@ -417,7 +423,7 @@ namespace Revolution.Tests
                 b.Data[key] = data;
 
                 string path = "Prefabs/Units/" + key;
-                EngineLoop.RegisterResource(path, MakeUnitPrefab(spec.Kind, key.Replace("/", "_"), spec.Decisions).gameObject);
+                EngineLoop.RegisterResource(path, MakeUnitPrefab(spec.Kind, key.Replace("/", "_"), spec.Decisions, spec.Controller).gameObject);
                 object entry = Activator.CreateInstance(pooledType);
                 pooledType.GetField("m_Id").SetValue(entry, data.m_PrefebId);
                 pooledType.GetField("m_PrefabPath").SetValue(entry, path);
@@ -471,9 +477,9 @@ namespace Revolution.Tests
         /// A unit prefab: the controller with a collider, its UnitVFX (with an animator) and a
         /// sprite child holding the unit's Animator.
         /// </summary>
-        private static UnitController MakeUnitPrefab(Kind kind, string name, DecisionMaker[] decisions)
+        private static UnitController MakeUnitPrefab(Kind kind, string name, DecisionMaker[] decisions, Type controller)
         {
-            Type type = kind == Kind.Auto ? typeof(AutoController) : kind == Kind.Tower ? typeof(TowerController) : typeof(HumanController);
+            Type type = controller ?? (kind == Kind.Auto ? typeof(AutoController) : kind == Kind.Tower ? typeof(TowerController) : typeof(HumanController));
             UnitController unit = null;
             EngineLoop.Build(() =>
             {
@@ -586,7 +592,7 @@ namespace Revolution.Tests
 
             // UI: the combat UI panels and the HUD, their game components wired as the scene holds them.
             Dictionary<Type, Component> known = new Dictionary<Type, Component>();
-            CombatController combat = SceneBuilder.Create<CombatController>("CombatController");
+            CombatController combat = (CombatController)SceneBuilder.Create(s.Controller, "CombatController", null);
             known[typeof(CombatController)] = combat;
             CombatUIController ui = SceneBuilder.Create<CombatUIController>("CombatUI");
             known[typeof(CombatUIController)] = ui;

@@ -123,9 +123,10 @@ namespace Revolution.Game.GameMenu
             yield return new WaitForSeconds(1);
 
             m_Oso.gameObject.SetActive(true);
-            // The Oso joins the AI team and the goals are re-evaluated before it is placed, so the
-            // new enemy counts toward the win condition.
+            // The Oso joins the AI team as a target again and the goals are re-evaluated before it
+            // is placed, so the new enemy counts toward the win condition.
             m_AIController.AddActiveUnit(m_Oso);
+            m_Oso.m_UnitInfo.m_Target = true;
             m_GoalController.UpdateEvaluation(null);
             m_Oso.SetTile(m_OsoTile);
             // Restores a normal move cost now that the tile is occupied again.
