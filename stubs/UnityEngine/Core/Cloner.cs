@@ -12,15 +12,6 @@ namespace UnityEngine
         private static readonly Dictionary<Type, List<FieldInfo>> s_Fields = new Dictionary<Type, List<FieldInfo>>();
         private static readonly Assembly s_EngineAssembly = typeof(Object).Assembly;
 
-        internal static Transform TransformOf(Object o)
-        {
-            if (o is GameObject)
-            {
-                return ((GameObject)o).transform;
-            }
-            return o is Component ? ((Component)o).transform : null;
-        }
-
         internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
             if (!original)
