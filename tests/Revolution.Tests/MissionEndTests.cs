@@ -166,6 +166,7 @@ namespace Revolution.Tests
             // Won: the missions it names open, the other open one closes; the CP prize and the
             // rewards (the hero, one level 2 medic by weight) are the player's, each with a card.
             Assert.Equal(MissionState.DONE, b.Mission.m_MissionState);
+            Assert.Equal(false, UnityEngine.Analytics.AnalyticsEvent.Sent.Last(e => e.Name == "level_complete").Parameters["retake"]);
             Assert.Equal(new[] { MissionState.AVAILABLE, MissionState.AVAILABLE, MissionState.BLOCKED }, new[] { 2, 3, 4 }.Select(i => phase.m_MissionsInfo[i].m_MissionState));
             Assert.Equal(cp + CP_PRIZE, phase.m_CurrentCP);
             UnitInfo[] added = phase.m_UnitsAvailable.Skip(1).ToArray();
@@ -378,6 +379,7 @@ namespace Revolution.Tests
             EndTurnUntilResult(b);
 
             Assert.Equal(MissionState.DONE, b.Mission.m_MissionState);
+            Assert.Equal(true, UnityEngine.Analytics.AnalyticsEvent.Sent.Last(e => e.Name == "level_complete").Parameters["retake"]);
             Assert.Equal(cp + b.Mission.m_Data.m_CPRetakePrize, phase.m_CurrentCP);
             Assert.Equal(new[] { "Engineer", "Medic", "Soldier" }, phase.m_UnitsAvailable.Skip(units).Select(u => GameManager.Instance.RoleLayerManager.LayerToName(u.m_Role)).OrderBy(r => r));
         }

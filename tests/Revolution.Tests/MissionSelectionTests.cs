@@ -329,6 +329,12 @@ namespace Revolution.Tests
             Assert.Equal(2, m_Game.SaveManager.BindSlotData<PlayerInfo>("PlayerInfo").CurrentPhaseId);
             Pins(2)[0].m_Button.onClick.Invoke();
             Assert.Equal("LevelNames-Chapter2/level00", map.m_UiController.m_MissionSetup.m_MissionTitle.Term);
+            // Shown again, chapter 1's pin answers one tap once.
+            chapters.m_ChapterSwap.onClick.Invoke();
+            EngineLoop.Run(60);
+            int visits = UnityEngine.Analytics.AnalyticsEvent.Sent.Count;
+            Pins(1)[0].m_Button.onClick.Invoke();
+            Assert.Equal(new object[] { "level_selection_detail" }, UnityEngine.Analytics.AnalyticsEvent.Sent.Skip(visits).Select(e => e.Parameters["screen_name"]));
 
             map.m_UiController.m_ButtonExit.onClick.Invoke();
 

@@ -101,10 +101,14 @@ namespace Revolution.Tests
             CombatScene.Setup setup = new CombatScene.Setup();
             setup.Controller = typeof(CombatControllerFinalBoss);
             setup.Squad[4] = CombatScene.Soldier();
-            // The politician attacks the soldier and falls to the counterattack; the Oso sleeps
-            // beside the soldier.
-            setup.Enemies.Add(new CombatScene.Enemy(MissionEndTests.Weak(CombatScene.Soldier("Republic")).With(u => u.Decisions = AITests.Attacker()), 3, 2));
-            setup.Enemies.Add(new CombatScene.Enemy(MissionEndTests.Weak(Oso("Republic", "AutoOsoBoss")), 2, 1) { Pilot = CombatScene.Pilot("Republic") });
+            // The soldier kills the politician on the player's turn; the Oso sleeps beside the
+            // soldier and, once awake, attacks it.
+            setup.Enemies.Add(new CombatScene.Enemy(MissionEndTests.Weak(CombatScene.Soldier("Republic")), 3, 2));
+            setup.Enemies.Add(new CombatScene.Enemy(Oso("Republic", "AutoOsoBoss").With(u =>
+            {
+                u.Stats = new StatusSet(5, 0, 0, 3, 1, 10, 10);
+                u.Decisions = AITests.Attacker();
+            }), 2, 1) { Pilot = CombatScene.Pilot("Republic") });
             setup.Configure = () =>
             {
                 FinalScene(win, "FinalBossEnding");
@@ -120,14 +124,20 @@ namespace Revolution.Tests
             Assert.False(oso.gameObject.activeSelf);
             Assert.Null(b.UnitAt(2, 1));
 
-            b.Click(b.Hud.TurnControl.m_EndTurn);
+            b.Tap(b.Squad(4));
+            b.Frames(4);
+            b.Tap(b.UnitAt(3, 2));
+            b.Frames(2);
+            Assert.True(b.Press(typeof(AttackAction)));
             Assert.True(b.Until(() => text.text == "He is down.", 1200));
             Assert.True(b.Until(() => text.text == "The Oso wakes!", 1200));
             Assert.True(oso.gameObject.activeSelf);
             Assert.Same(oso, b.UnitAt(2, 1));
-            // Awake, the Oso is a target the goal waits for: no win yet, the battle goes on.
+            // Awake, the Oso is a target the goal waits for: no win yet, and the AI's turn comes
+            // first, so the Oso hits the soldier (6, back 5) before the player's turn opens.
             Assert.True(b.Until(() => b.PlayerTurnOpen, 1200));
             Assert.True(oso.m_UnitInfo.m_Target);
+            Assert.Equal((4, 5), (AITests.Hp(b.Squad(4)), AITests.Hp(oso)));
             MissionEndTests.NoExceptions();
 
             b.Tap(b.Squad(4));

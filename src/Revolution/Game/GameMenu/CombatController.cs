@@ -882,10 +882,11 @@ namespace Revolution.Game.GameMenu
                         }
                     }
                 }
+                var wasRetake = IsRetakeMission;
                 m_MissionInfo.m_MissionState = Revolution.Game.MissionSelection.MissionState.DONE;
                 m_CombatHUD.ShowVictory(m_MissionInfo, PlayerInfo, true);
                 var info = m_GameEntity.m_SaveManager.CurrentSaveSlot;
-                GameManager.Instance.Analytics.StageWin(m_MissionInfo, PlayerInfo, IsRetakeMission, m_PlayerController.AllUnitsAlive);
+                GameManager.Instance.Analytics.StageWin(m_MissionInfo, PlayerInfo, wasRetake, m_PlayerController.AllUnitsAlive);
                 if (info != null)
                 {
                     info.m_LastChapterID = m_MissionInfo.m_Data.m_PhaseId;

@@ -171,7 +171,7 @@ namespace Revolution.Game.GameMenu
             m_CameraController.LockNavigation();
 
             m_CurrentTeam.ResetTeam();
-            SetCurrentTeam(m_AIController.m_Alignment);
+            SetCurrentTeam(m_PlayerController.m_Alignment);
 
             ClearInteractionDataAndMapSelection();
             StartCoroutine(PassToNextTurn());

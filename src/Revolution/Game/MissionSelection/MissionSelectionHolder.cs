@@ -48,6 +48,7 @@ namespace Revolution.Game.MissionSelection
 
             SetState(state, ownerTeam, retakeLevel);
             
+            m_Button.onClick.RemoveListener(OnClick);
             m_Button.onClick.AddListener(OnClick);
         }
 
