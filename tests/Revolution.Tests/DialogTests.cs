@@ -159,15 +159,17 @@ namespace Revolution.Tests
         }
 
         /// <summary>
-        /// A battle (one soldier against one weak mercenary beside it) whose combat controller holds
+        /// A battle (two soldiers, each beside a weak mercenary target) whose combat controller holds
         /// the fork over mission 0 with the given branches, as the mission scene would.
         /// </summary>
-        private static CombatScene.Battle ForkBattle(bool missionGained, Action<GameObject, OnMissionGainedConditionalTriggerFork.DialogBranch, UnitData> ifGained,
-            Action<GameObject, OnMissionGainedConditionalTriggerFork.DialogBranch, UnitData> ifNotGained)
+        private static CombatScene.Battle ForkBattle(bool missionGained, Action<GameObject, OnMissionGainedConditionalTriggerFork.DialogBranch> ifGained,
+            Action<GameObject, OnMissionGainedConditionalTriggerFork.DialogBranch> ifNotGained)
         {
             CombatScene.Setup setup = new CombatScene.Setup { RunToPlayerTurn = false };
             setup.Squad[2] = CombatScene.Soldier();
+            setup.Squad[5] = CombatScene.Soldier();
             setup.Enemies.Add(new CombatScene.Enemy(CombatScene.Soldier("Mercenaries").With(u => u.Stats.m_Hp = 3), 4, 3));
+            setup.Enemies.Add(new CombatScene.Enemy(CombatScene.Soldier("Mercenaries").With(u => u.Stats.m_Hp = 3), 4, 2));
             setup.Configure = () =>
             {
                 MasterAudio.AddPlaylist("Combat", "act_0");
@@ -180,12 +182,11 @@ namespace Revolution.Tests
                     GameManager.Instance.m_SaveManager.BindSlotData<PlayerInfo>("PlayerInfo").CurrentPhase.m_MissionsInfo[0].m_MissionState = MissionState.DONE;
                 }
                 GameObject combat = GameObject.Find("CombatController");
-                UnitData mercenary = Field<UnitData[]>(GameManager.Instance.UnitLibrary, "m_UnitData").First(d => d.name == "Mercenaries/Soldier");
                 OnMissionGainedConditionalTriggerFork fork = combat.AddComponent<OnMissionGainedConditionalTriggerFork>();
                 OnMissionGainedConditionalTriggerFork.DialogBranch gained = new OnMissionGainedConditionalTriggerFork.DialogBranch();
                 OnMissionGainedConditionalTriggerFork.DialogBranch notGained = new OnMissionGainedConditionalTriggerFork.DialogBranch();
-                ifGained(combat, gained, mercenary);
-                ifNotGained(combat, notGained, mercenary);
+                ifGained(combat, gained);
+                ifNotGained(combat, notGained);
                 SceneBuilder.Set(fork, "m_IfGained", gained);
                 SceneBuilder.Set(fork, "m_IfNotGained", notGained);
             };
@@ -197,30 +198,28 @@ namespace Revolution.Tests
             return b;
         }
 
-        private static void KillTheMercenary(CombatScene.Battle b)
+        /// <summary>The soldier of the deploy slot attacks the mercenary on the tile and kills it.</summary>
+        private static void KillTheMercenary(CombatScene.Battle b, int slot, int x, int y)
         {
-            b.Tap(b.Squad(2));
+            b.Tap(b.Squad(slot));
             b.Frames(4);
-            b.Tap(b.UnitAt(4, 3));
+            b.Tap(b.UnitAt(x, y));
             b.Frames(2);
             Assert.True(b.Press(typeof(AttackAction)));
+            Assert.True(b.Until(() => b.UnitAt(x, y) == null && !b.Combat.PlayerTeam.HasUnitPerformingAction(), 300));
         }
 
         [Fact]
-        public void TheMissionsDialogsPlayAtBattleBeginOnTheNamedUnitsDeathAndOnTheWinAndTheBattleWaitsForThem()
+        public void TheMissionsDialogsPlayAtBattleBeginAndOnTheWinAndTheBattleWaitsForThem()
         {
             LocalizationManager.AddLanguage("English");
             LocalizationManager.AddTerm("dlg_begin", "[Ana]\nForward!");
-            LocalizationManager.AddTerm("dlg_fall", "[Bo]\nNo!\n\n[Ana]\nHe falls.");
             LocalizationManager.AddTerm("dlg_win", "[Ana]\nVictory.");
             DialogDescriptor begin = Dialog("Begin", NextDialogType.None, "dlg_begin");
-            DialogDescriptor fall = Dialog("Fall", NextDialogType.None, "dlg_fall");
             DialogDescriptor win = Dialog("Win", NextDialogType.None, "dlg_win");
-            CombatScene.Battle b = ForkBattle(false, (go, branch, mercenary) => { }, (go, branch, mercenary) =>
+            CombatScene.Battle b = ForkBattle(false, (go, branch) => { }, (go, branch) =>
             {
                 branch.m_DialogOnBattleBegin = TriggerOn(go, begin);
-                branch.m_DyingUnit = mercenary;
-                branch.m_DialogOnUnitDie = TriggerOn(go, fall);
                 branch.m_DialogOnBattleWin = TriggerOn(go, win);
             });
             DialogManager dialogs = b.Game.DialogManager;
@@ -234,11 +233,11 @@ namespace Revolution.Tests
             Assert.Equal(new[] { begin }, finished);
             Assert.True(b.Hud.gameObject.activeSelf);
 
-            KillTheMercenary(b);
-            Assert.True(b.Until(() => text.text == "No!", 300));
-            Assert.Empty(b.Enemies);
-            Assert.False(b.Combat.IsTurnEnabled);
-            Assert.True(b.Until(() => text.text == "He falls.", 300));
+            // A first kill plays nothing and leaves the turn with the player.
+            KillTheMercenary(b, 2, 4, 3);
+            Assert.True(b.PlayerTurnOpen);
+            Assert.Equal(new[] { begin }, finished);
+            KillTheMercenary(b, 5, 4, 2);
             Assert.True(b.Until(() => text.text == "Victory.", 300));
             Assert.False(b.Mission.m_MissionAccomplished);
             Assert.True(b.Until(() => b.Mission.m_MissionAccomplished, 600));
@@ -255,8 +254,8 @@ namespace Revolution.Tests
             DialogDescriptor first = Dialog("First", NextDialogType.None, "dlg_first");
             DialogDescriptor again = Dialog("Again", NextDialogType.None, "dlg_again");
             CombatScene.Battle b = ForkBattle(true,
-                (go, branch, mercenary) => branch.m_DialogOnBattleBegin = TriggerOn(go, again),
-                (go, branch, mercenary) =>
+                (go, branch) => branch.m_DialogOnBattleBegin = TriggerOn(go, again),
+                (go, branch) =>
                 {
                     branch.m_DialogOnBattleBegin = TriggerOn(go, first);
                     branch.m_DialogOnBattleWin = TriggerOn(go, first);
@@ -267,7 +266,8 @@ namespace Revolution.Tests
 
             Assert.True(b.Until(() => b.PlayerTurnOpen, 900));
             Assert.Equal((1, "Again, then."), (starts, text.text));
-            KillTheMercenary(b);
+            KillTheMercenary(b, 2, 4, 3);
+            KillTheMercenary(b, 5, 4, 2);
             Assert.True(b.Until(() => b.Mission.m_MissionAccomplished, 600));
             Assert.Equal(1, starts);
             Assert.Empty(EngineLoop.Exceptions);

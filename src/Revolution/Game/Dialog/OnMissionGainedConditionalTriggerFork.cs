@@ -2,7 +2,6 @@ using System;
 using Revolution.Game.GameMenu;
 using Revolution.Game.Info;
 using Revolution.Game.MissionSelection;
-using Revolution.Game.Unit;
 using UnityEngine;
 
 namespace Revolution.Game.Dialog
@@ -17,7 +16,7 @@ namespace Revolution.Game.Dialog
     public class OnMissionGainedConditionalTriggerFork : MonoBehaviour
     {
         /// <summary>
-        /// The dialogs of one side of the fork. A dialog left empty is not played, and its event is
+        /// The begin and win dialogs of one side of the fork. A dialog left empty is not played, and its event is
         /// left to the combat controller's own flow.
         /// </summary>
         [Serializable]
@@ -25,10 +24,6 @@ namespace Revolution.Game.Dialog
         {
             public DialogTriggerCustomEvent m_DialogOnBattleBegin;
             public DialogTriggerCustomEvent m_DialogOnBattleWin;
-
-            [Tooltip("Played the first time a unit made from this data dies")]
-            public UnitData m_DyingUnit;
-            public DialogTriggerCustomEvent m_DialogOnUnitDie;
         }
 
         [Tooltip("The mission of the current phase whose gain decides the fork")]
@@ -62,11 +57,6 @@ namespace Revolution.Game.Dialog
             {
                 m_CombatController.OnBlatteWin += OnBattleWin;
             }
-
-            if (m_Branch.m_DyingUnit != null && m_Branch.m_DialogOnUnitDie != null)
-            {
-                m_CombatController.OnUnitDie += OnUnitDie;
-            }
         }
 
         /// <summary>
@@ -94,15 +84,6 @@ namespace Revolution.Game.Dialog
         private void OnBattleWin()
         {
             m_Branch.m_DialogOnBattleWin.PlayDialog();
-        }
-
-        private void OnUnitDie(UnitController unit)
-        {
-            if (unit.m_UnitData == m_Branch.m_DyingUnit)
-            {
-                m_CombatController.OnUnitDie -= OnUnitDie;
-                m_Branch.m_DialogOnUnitDie.PlayDialog();
-            }
         }
     }
 }
