@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using Revolution.Game.AI;
+using Revolution.Game.Data.Mission;
 using Revolution.Game.Map;
 using Revolution.Game.Unit;
 using Revolution.Host;
@@ -106,6 +108,45 @@ namespace Revolution.Tests
             Assert.Equal(hp - 6, Hp(b.Squad(4)));
             Assert.Same(far, b.UnitAt(6, 6));
             Assert.Same(b.Combat.PlayerTeam, b.Combat.CurrentTeam);
+        }
+
+        [Fact]
+        public void ConsiderationsPutTheNearestAndWeakestKeptTargetFirstLeaveOutTheActingUnitAndReadTheAssetsProgressRange()
+        {
+            var setup = new CombatScene.Setup { Goal = ScriptableObject.CreateInstance<SupremacyDescriptor>() };
+            setup.Squad[0] = CombatScene.Soldier();
+            setup.Squad[1] = CombatScene.Soldier();
+            setup.Squad[2] = CombatScene.Medic();
+            setup.Enemies.Add(new CombatScene.Enemy(CombatScene.Soldier("Republic"), 4, 3));
+            CombatScene.Battle b = CombatScene.Start(setup);
+            Intelligence ai = b.UnitAt(4, 3).GetComponent<Intelligence>();
+            b.Squad(1).m_UnitInfo.m_CurrentAttributeSet.m_HpCurrent = 5;
+            b.Squad(2).m_UnitInfo.m_CurrentAttributeSet.m_HpCurrent = 2;
+            List<int> soldiers = new List<int> { b.Game.RoleLayerManager.NameToLayer("Soldier") };
+            IsNear near = Consider<IsNear>();
+            IsLowHP low = Consider<IsLowHP>();
+            SceneBuilder.Set(near, "m_RoleFilter", soldiers);
+            SceneBuilder.Set(low, "m_RoleFilter", soldiers);
+
+            // The far full soldier, the nearer weaker medic the filter drops, then the middle soldier.
+            TileController[] visited = { b.Tile(1, 3), b.Tile(3, 3), b.Tile(2, 3) };
+            TileController[] targets = visited;
+            near.Score(ai, ref targets);
+            Assert.Equal(new[] { b.Tile(2, 3), b.Tile(1, 3) }, targets);
+            targets = visited;
+            float weakest = low.Score(ai, ref targets);
+            Assert.Equal(new[] { b.Tile(2, 3), b.Tile(1, 3) }, targets);
+            Assert.Equal(0.5f, weakest);
+
+            targets = new[] { b.Tile(4, 3), b.Tile(1, 3) };
+            Consider<IsTower>().Score(ai, ref targets);
+            Assert.Equal(new[] { b.Tile(1, 3) }, targets);
+
+            // The range as the asset's data holds it; supremacy progress is 1 while every enemy lives.
+            IsInGoalProgress progress = Consider<IsInGoalProgress>();
+            JsonUtility.FromJsonOverwrite("{\"m_MinProgress\":0.5,\"m_MaxProgress\":1}", progress);
+            Assert.Equal(1f, progress.Score(ai, ref targets));
+            MissionEndTests.NoExceptions();
         }
     }
 }

@@ -10,11 +10,11 @@ namespace Revolution.Game.AI
     public class IsInGoalProgress : Consideration
     {
         /// <summary>
-        /// Private and without SerializeField, so not shown in the inspector and stays 0.
+        /// Set on the asset; a progress outside this range scores 0.
         /// </summary>
-        [Range(0,1)]
+        [SerializeField, Range(0,1)]
         private float m_MinProgress;
-        [Range(0,1)]
+        [SerializeField, Range(0,1)]
         private float m_MaxProgress;
         
         public override float Score(Intelligence intelligence, ref TileController[] targets)

@@ -38,9 +38,9 @@ namespace Revolution.Game.AI
 			// Cast to float first so integer division does not truncate, e.g. 3/10 gives 0.3
 			// rather than 0.
 			var hpRatio = (float) unit.m_UnitInfo.m_CurrentAttributeSet.m_HpCurrent / unit.m_UnitInfo.m_CurrentAttributeSet.m_HpMax;
-			// The minimum is tracked over all units, including those the filter rejects, so the
-			// score can come from a unit that is not a target.
-			if (hpRatio < minHPTreshold)
+			// The minimum is tracked over the units the filter keeps, so the weakest target comes
+			// first and gives the score.
+			if (hpRatio < minHPTreshold && CheckIsInFilter(unit))
 			{
 				minHPTreshold = hpRatio;
 				

@@ -18,7 +18,7 @@ namespace Revolution.Game.AI
 			if (totalDistance == 0f)
 				return 0;
 			// Nearest distance over total distance, e.g. distances 1, 2 and 5 give 1/8 = 0.125;
-			// the minimum counts all units, not only filtered ones.
+			// the minimum counts only filtered units, the total counts all.
 			return minDistance / totalDistance;
 		}
 
@@ -31,7 +31,7 @@ namespace Revolution.Game.AI
 				return;
             
 			var distance = intelligence.m_MapController.CalculateGridDistance(intelligence.m_Unit.m_Tile, current);
-			if (distance < minDistance)
+			if (distance < minDistance && CheckIsInFilter(current.m_UnitInTile))
 			{
 				minDistance = distance;
 				if (CheckIsInFilter(current.m_UnitInTile))

@@ -17,7 +17,7 @@ namespace Revolution.Game.AI
 		protected override void DoFilter(Intelligence intelligence, TileController current)
 		{
 			var unit = current.m_UnitInTile;
-			if (unit != null && intelligence.m_Unit != current)
+			if (unit != null && intelligence.m_Unit != unit)
 			{
 				var verify = unit is TowerController;
 				if (Reverse)
