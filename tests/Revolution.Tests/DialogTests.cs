@@ -77,7 +77,7 @@ namespace Revolution.Tests
             LocalizationManager.AddTerm("dlg_reply", "[Ana]\nThen rest.");
             LocalizationManager.AddTerm("dlg_aside", "[Bo]\nHush.");
             DialogDescriptor intro = Dialog("Intro", NextDialogType.Next, "dlg_intro");
-            Dialog("Reply", NextDialogType.None, "dlg_reply");
+            DialogDescriptor reply = Dialog("Reply", NextDialogType.None, "dlg_reply");
             DialogDescriptor aside = Dialog("Aside", NextDialogType.None, "dlg_aside");
             DialogManager dialogs = BootToMenu().DialogManager;
 
@@ -114,12 +114,14 @@ namespace Revolution.Tests
             Assert.Equal("Then rest.", text.text);
             Assert.Empty(finished);
 
+            // The queued dialog plays once Reply is over, and Reply's own finish is not lost.
             dialogs.PlayDialog(aside);
             Assert.Equal(2, starts);
             Assert.True(EngineLoop.RunUntil(() => starts == 3, 130));
             Assert.Equal(("Hush.", "Bo"), (text.text, speaker.text));
-            Assert.True(EngineLoop.RunUntil(() => finished.Count > 0, 130));
-            Assert.Equal(new[] { aside }, finished);
+            Assert.Equal(new[] { reply }, finished);
+            Assert.True(EngineLoop.RunUntil(() => finished.Count > 1, 130));
+            Assert.Equal(new[] { reply, aside }, finished);
             Assert.False(panel.activeSelf);
             EngineLoop.Run(300);
             Assert.Equal(3, starts);

@@ -65,43 +65,41 @@ namespace Revolution.Game.Dialog
 
         void OnDialogFinishedCallback(DialogDescriptor dialogDescriptor)
         {
-            // Queued dialogs play before the finished dialog's chaining rule is applied, and
-            // OnDialogFinished is not raised for dialogs that leave the queue.
-            if (m_CurrentDialogs.Count > 0)
+            // The finished dialog's chaining rule is applied before a queued dialog plays, so its
+            // finish event is raised first, and a follow-up it chains waits behind the queue.
+            bool hasQueued = m_CurrentDialogs.Count > 0;
+            isPLaying = hasQueued;
+            if (dialogDescriptor != null)
+            {
+                switch (dialogDescriptor.m_NextDialogType)
+                {
+                    case NextDialogType.None:
+                        if (OnDialogFinished != null)
+                        {
+                            OnDialogFinished(dialogDescriptor);
+                        }
+                        break;
+                    case NextDialogType.Next:
+                        PlayNextDialog(dialogDescriptor);
+                        break;
+                    case NextDialogType.Specific:
+                        DialogDescriptor nextDialog = dialogDescriptor.m_NextDialog;
+                        if (nextDialog == null)
+                        {
+                            Debug.LogError("You need to assing a next dialog in specific scenario");
+                        }
+                        else
+                        {
+                            PlayDialog(nextDialog);
+                        }
+                        break;
+                }
+            }
+
+            if (hasQueued)
             {
                 var descriptor = m_CurrentDialogs.Dequeue();
                 PlayDialogData(descriptor);
-            }
-            else
-            {
-                isPLaying = false;
-                if (dialogDescriptor != null)
-                {
-                    switch (dialogDescriptor.m_NextDialogType)
-                    {
-                        case NextDialogType.None:
-                            if (OnDialogFinished != null)
-                            {
-                                OnDialogFinished(dialogDescriptor);
-                            }
-                            break;
-                        case NextDialogType.Next:
-                            PlayNextDialog(dialogDescriptor);
-                            break;
-                        case NextDialogType.Specific:
-                            DialogDescriptor nextDialog = dialogDescriptor.m_NextDialog;
-                            if (nextDialog == null)
-                            {
-                                Debug.LogError("You need to assing a next dialog in specific scenario");
-                            }
-                            else
-                            {
-                                PlayDialog(nextDialog);
-                            }
-                            break;
-                    }
-                }
-
             }
 
         }
@@ -124,6 +122,10 @@ namespace Revolution.Game.Dialog
             if (currentDialogDescriptorIndex < 0 || currentDialogDescriptorIndex >= descriptors.Length)
             {
                 Debug.LogError("Next current index dialog value is out of bounds");
+                if (OnDialogFinished != null)
+                {
+                    OnDialogFinished(dialogDescriptor);
+                }
                 return;
             }
             string key = descriptors[currentDialogDescriptorIndex];
