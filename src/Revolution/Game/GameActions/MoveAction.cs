@@ -123,8 +123,11 @@ namespace Revolution.Game.GameActions
                 // Facing comes from the previous tile, or from the start tile at the first
                 // waypoint.
                 Vector3 componentTransformPosition = previousIndex >= 0 ? path[previousIndex].transform.position : m_UnitController.m_Tile.transform.position;
-                // Assumes a CastState move state; a null one would throw here.
-                moveState.Cast(currentTile.transform.position, componentTransformPosition);
+                // A move state that is not a CastState casts nothing; the unit still moves.
+                if (moveState != null)
+                {
+                    moveState.Cast(currentTile.transform.position, componentTransformPosition);
+                }
                 // The unit leaves its old tile at each step and takes the new one only if it is
                 // empty, so it never overwrites another unit.
                 m_UnitController.SetTile(null);

@@ -204,9 +204,9 @@ namespace Revolution.Game.Team
                     }
                     else
                     {
-                        // A unit with no intelligence performs no action here and sends no
-                        // finished event.
+                        // A unit with no intelligence waits, so the turn goes on to the next unit.
                         Debug.LogError(string.Format("AI of the {0} does no contains intelligence ", currentUnit.name));
+                        DecidePerformWaitAction(currentUnit);
                     }
                 }
 

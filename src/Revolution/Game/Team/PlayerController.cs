@@ -231,11 +231,12 @@ namespace Revolution.Game.Team
                 int _currentIndex = 0;
                 while (true)
                 {
-                    // The enumerator ends for good once the active list is empty. After that,
-                    // MoveNext in SelectNewUnit always returns false and no new unit is selected.
+                    // An empty active list yields null, which SelectNewUnit skips; the enumerator
+                    // goes on and selects again once the list is filled.
                     if (m_ActiveUnits == null || m_ActiveUnits.Count == 0)
                     {
-                        yield break;
+                        yield return null;
+                        continue;
                     }
 
                     // The index is wrapped on every pass because the active list can shrink

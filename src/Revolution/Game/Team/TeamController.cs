@@ -255,6 +255,10 @@ namespace Revolution.Game.Team
         private void SetupUnit( UnitInfo info, TileController tile )
         {
             UnitController unit = GetUnitInstace( info, tile );
+            // A unit whose prefab is missing was logged by GetUnitInstace and is left out; a vehicle
+            // whose pilot is missing stays empty.
+            if( unit == null )
+                return;
 
             GameManager.Instance.SoundManager.Load( info.m_Data.m_Role );
 
@@ -267,6 +271,8 @@ namespace Revolution.Game.Team
                 if( auto != null && info.m_PilotInfo != null )
                 {
                     HumanController pilot = GetUnitInstace( info.m_PilotInfo, tile ) as HumanController;
+                    if( pilot == null )
+                        return;
 
                     auto.SetupPilotOnAuto( pilot );
                     OnUnitJoinIn( pilot, ref unit );
