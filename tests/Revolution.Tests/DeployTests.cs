@@ -421,6 +421,33 @@ namespace Revolution.Tests
             Assert.Equal(150 - SNIPER_CP - REBEL_CP, m_PlayerInfo.CurrentPhase.m_CurrentCP);
             Assert.Same(m_Mission, MessagingManager.Instance.DequeueMessage("Data").m_Data);
             Assert.Empty(EngineLoop.Exceptions);
+
+            // A full line-up counts as one of a kind (an achievement at the win) only with no
+            // role twice, the first two slots included.
+            for (int i = 1; i < deploy.Length; i++)
+            {
+                deploy[i] = new UnitInfo { m_Role = i == 1 ? sniper.m_Role : i };
+            }
+            Assert.False(m_PlayerInfo.HasUniqueUnitsDeploy());
+            deploy[1].m_Role = Role("Soldier");
+            Assert.True(m_PlayerInfo.HasUniqueUnitsDeploy());
+        }
+
+        [Fact]
+        public void NewUnitsTakeTheirNamesFromTheListsLinesAndSkipTheEmptyLastLine()
+        {
+            EnterDeploy();
+            UnitNameGender names = new UnitNameGender { m_Names = new TextAsset("Amaru\n"), m_LastNames = new TextAsset("Mamani\n") };
+            UnitNameList list = ScriptableObject.CreateInstance<UnitNameList>();
+            list.m_DefaultNames = list.m_MountainNames = new UnitNameGroup { m_MaleNames = names, m_FemaleNames = names };
+            SceneBuilder.Set(GameManager.Instance.UnitNameListLibrary, "m_NameList", list);
+            GameManager.Instance.UnitNameListLibrary.Init(Role("Rebel"));
+
+            m_PlayerInfo.Init();
+
+            UnitInfo[] deploy = m_PlayerInfo.m_Phases[1].m_CurrentDeploy;
+            Assert.Equal(new[] { "Amaru Mamani", "Amaru Mamani", "Amaru Mamani" }, new[] { deploy[4], deploy[2], deploy[8] }.Select(u => u.m_FullName));
+            Assert.Empty(EngineLoop.Exceptions);
         }
 
         [Fact]

@@ -351,7 +351,7 @@ namespace Revolution.Game.Info
                 {
                     return false;
                 }
-                if (m_SequenceGroup.Count > 1 && m_SequenceGroup.Contains(unitInfo.m_Role))
+                if (m_SequenceGroup.Contains(unitInfo.m_Role))
                 {
                     return false;
                 }

@@ -68,11 +68,12 @@ namespace Revolution.Game.Unit
         }
 
         /// <summary>
-        /// Splits on '\n' only, so lines may keep a trailing '\r'. GetName strips it later.
+        /// Splits on '\n' and '\r' and drops empty entries, so a blank line, a closing line break or
+        /// a Windows line ending gives no name and adds nothing to one.
         /// </summary>
         private void ResetList(out List<string> list, TextAsset baseList)
         {
-            list = baseList.text.Split(new char[] { '\n' }).ToList<string>();
+            list = baseList.text.Split(new char[] { '\n', '\r' }, System.StringSplitOptions.RemoveEmptyEntries).ToList<string>();
         }
 
         /// <summary>
