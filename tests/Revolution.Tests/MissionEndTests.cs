@@ -344,8 +344,15 @@ namespace Revolution.Tests
             Assert.Equal(1, b.Combat.EnemyTeam.UnitsAlive);
         }
 
-        [Fact]
-        public void ARetakeWinGivesItsUnitsFromTheLatestWonMissionsRetakeTableEachRoleOnce()
+        /// <summary>
+        /// unitsPerRetake comes from the mission's own reward table; 0 stands for a mission with
+        /// none, which gets the progression reward and so no unit here.
+        /// </summary>
+        [Theory]
+        [InlineData(3)]
+        [InlineData(4)]
+        [InlineData(0)]
+        public void ARetakeWinGivesItsUnitsFromTheLatestWonMissionsRetakeTableEachRoleOnce(int unitsPerRetake)
         {
             var setup = new CombatScene.Setup { Retake = true };
             setup.Squad[4] = CombatScene.Soldier();
@@ -366,7 +373,7 @@ namespace Revolution.Tests
             };
             CombatScene.Battle b = CombatScene.Start(setup);
             PhaseInfo phase = b.Player.CurrentPhase;
-            b.Mission.m_Data.m_RewardData = RewardTable(new[] { 1f }, new[] { "Soldier" }, unitsPerRetake: 3);
+            b.Mission.m_Data.m_RewardData = unitsPerRetake == 0 ? null : RewardTable(new[] { 1f }, new[] { "Soldier" }, unitsPerRetake);
             // Mission 0 was won before; its retake table offers three roles.
             MissionData won = ScriptableObject.CreateInstance<MissionData>();
             won.m_ActData = b.Mission.m_Data.m_ActData;
@@ -381,7 +388,7 @@ namespace Revolution.Tests
             Assert.Equal(MissionState.DONE, b.Mission.m_MissionState);
             Assert.Equal(true, UnityEngine.Analytics.AnalyticsEvent.Sent.Last(e => e.Name == "level_complete").Parameters["retake"]);
             Assert.Equal(cp + b.Mission.m_Data.m_CPRetakePrize, phase.m_CurrentCP);
-            Assert.Equal(new[] { "Engineer", "Medic", "Soldier" }, phase.m_UnitsAvailable.Skip(units).Select(u => GameManager.Instance.RoleLayerManager.LayerToName(u.m_Role)).OrderBy(r => r));
+            Assert.Equal(unitsPerRetake == 0 ? new string[0] : new[] { "Engineer", "Medic", "Soldier" }, phase.m_UnitsAvailable.Skip(units).Select(u => GameManager.Instance.RoleLayerManager.LayerToName(u.m_Role)).OrderBy(r => r));
         }
     }
 }

@@ -56,7 +56,15 @@ namespace Revolution.Game.Rewards {
         
             RewardUnitsPerActData data = missionInfo.m_Data.m_RewardData;
             
-            data.SetRuntimes();
+            // A mission without reward data (a retake can fall back here) rolls no unit.
+            if (data)
+            {
+                data.SetRuntimes();
+            }
+            else
+            {
+                numberOfUnits = 0;
+            }
 
             
             // Every "Heroe" spawn is added to the player. Snipers are added only in phase 2.
@@ -125,14 +133,15 @@ namespace Revolution.Game.Rewards {
                     RewardUnitRole[] m_UnitsToSort=m_RewardData.m_UnitsToSort;
                     RewardUnitLevel[] m_UnitsLevelToSort=m_RewardData.m_UnitsLevelToSort;
                     
-                    // These are candidate role indices, used to avoid picking the same role twice.
+                    // These are candidate role indices, used to avoid picking the same role twice;
+                    // so no more units are given than the table has roles.
                     List<int> idList = new List<int>(m_UnitsToSort.Length);
 
                     for (int i = 0; i < m_UnitsToSort.Length; ++i) {
                         idList.Add(i);
                     }
 
-                    for (int i = 0; i < enemiesToSort; i++) {
+                    for (int i = 0; i < enemiesToSort && i < idList.Count; i++) {
                         int randomIndex = UnityEngine.Random.Range(i, idList.Count);
                         int idToPop = idList[randomIndex];
                         RewardUnitRole unitRole = m_UnitsToSort[idToPop];
