@@ -158,6 +158,21 @@ namespace Revolution.Tests
         }
 
         [Fact]
+        public void DeletingTheGlobalDataAfterASlotSaveRemovesTheGameFileAndKeepsTheSlots()
+        {
+            SaveManager saves = MenuRun.Start().SaveManager;
+            saves.LoadSlotData(0);
+            saves.SaveAll();
+            saves.SaveSlotData();
+
+            saves.DeleteData();
+
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "game.save")));
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "slot0.save")));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
         public void SoundOptionsSetMasterAudioAndComeBackOnTheNextStart()
         {
             MenuRun.Start();

@@ -213,6 +213,7 @@ namespace Revolution.Game.SaveSystem
 
         public void DeleteData()
         {
+            SaveLoad.SetSaveFilename(DATA_FILE);
             SaveLoad.Delete();
         }
 
