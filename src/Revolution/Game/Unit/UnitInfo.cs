@@ -209,14 +209,14 @@ namespace Revolution.Game.Unit
 
         public void RemovePilotModifier(TalentInfo t)
         {
+            var statusToSet = m_CurrentTalentsModifiers - m_PilotTalentModifier;
             m_PilotTalentModifier = default(StatusSet);
-            var statusToSet = m_CurrentTalentsModifiers;
             SetTalentModifiers(statusToSet);
         }
 
         public void AddPilotModifier(TalentInfo t)
         {
-            var statusToSet = m_CurrentTalentsModifiers;
+            var statusToSet = m_CurrentTalentsModifiers - m_PilotTalentModifier;
             m_PilotTalentModifier = t.m_Data.m_Modifiers;
             SetTalentModifiers(statusToSet);
         }
