@@ -23,7 +23,7 @@ namespace Revolution.Game.Retake {
 
         /// <summary>
         /// Spawn chance is multiplied by how many missions past the target the player has gone,
-        /// then wrapped into 0..1 in ShouldSpawn.
+        /// then kept within 0..1 in ShouldSpawn.
         /// </summary>
         [SerializeField,Range(0.0f,1.0f)]
         private float m_SpawnChance = 0.25f;
@@ -35,14 +35,17 @@ namespace Revolution.Game.Retake {
         private MissionInfo m_SelectedMission;
 
         /// <summary>
-        /// Subscribes in Start but unsubscribes in OnDisable, so re-enabling the object does not
-        /// subscribe OnMissionLoaded again.
+        /// Subscribes in OnEnable and unsubscribes in OnDisable, so re-enabling the object
+        /// subscribes OnMissionLoaded again.
         /// </summary>
-        private void Start() {
+        private void OnEnable() {
             
             if(m_MissionController){
                 m_MissionController.OnPlayedMissionLoaded+=OnMissionLoaded;
             }
+        }
+
+        private void Start() {
             InitDialogs(m_DialogTriggerPhase1);
             InitDialogs(m_DialogTriggerPhase2);
         }
@@ -124,10 +127,9 @@ namespace Revolution.Game.Retake {
             int doneMissionsCount = m_MissionController.GetDoneMissionsCount();
             int retakenMissionsCount = m_MissionController.GetRetakeMissionsCount();
                    
-            // Multiply and modulo run left to right, so the product is wrapped into 0..1. With 10
-            // done, 2 retaken, target 5 and chance 0.25: (12 - 6) * 0.25 = 1.5, which wraps to
-            // 0.5.
-            float retakeFactor = (doneMissionsCount + retakenMissionsCount - (targetMissionId + 1)) * m_SpawnChance%1f;
+            // The product is kept within 0..1. With 10 done, 2 retaken, target 5 and chance 0.25:
+            // (12 - 6) * 0.25 = 1.5, which gives 1, a sure retake.
+            float retakeFactor = Mathf.Clamp01((doneMissionsCount + retakenMissionsCount - (targetMissionId + 1)) * m_SpawnChance);
 
             float randValue = Random.Range(0,1.0f);
 
