@@ -61,8 +61,8 @@ namespace Revolution.Game {
         }
 
         /// <summary>
-        /// BattleData never creates m_DamageInformation, so these two calls throw unless it is set
-        /// elsewhere first.
+        /// m_DamageInformation is a struct, so each BattleData holds one from the start and these
+        /// two calls only reset it.
         /// </summary>
         public void ClearData() {
             m_BattleDataPerformer.m_DamageInformation.ClearData();
@@ -157,7 +157,7 @@ namespace Revolution.Game {
     }
 
     /// <summary>
-    /// Its constructor leaves m_DamageInformation null.
+    /// m_DamageInformation is a struct, so it is never null; it starts zeroed.
     /// </summary>
     public class BattleData {
         public DamageInformation m_DamageInformation;
