@@ -330,6 +330,18 @@ namespace Revolution.Tests
 
             // The hidden one is passed over; a third Escape finds the stack empty.
             Assert.Equal(new[] { "Credits", "Options" }, clicked);
+
+            // A flushed stack keeps the buttons: shown again, one answers Escape again.
+            hidden.SetActive(true);
+            GameManager.Instance.BackButton.Flush();
+            EngineLoop.Step();
+            hidden.SetActive(false);
+            hidden.SetActive(true);
+            Input.SetKey(KeyCode.Escape, true);
+            EngineLoop.Step();
+            Input.SetKey(KeyCode.Escape, false);
+            EngineLoop.Step();
+            Assert.Equal("Hidden", clicked.Last());
             Assert.Empty(EngineLoop.Exceptions);
         }
 

@@ -21,9 +21,9 @@ namespace Revolution.Game.Back {
         {
             while (this.m_ActionStack != null && this.m_ActionStack.Count > 0)
             {
-                // Destroy receives the BackButton component, so the component is removed from its
-                // GameObject.
-                Destroy(this.m_ActionStack.Pop());
+                // Only the stack entry goes; the BackButton stays on its GameObject and registers
+                // again on its next enable.
+                this.m_ActionStack.Pop();
             }
         }
 
