@@ -165,6 +165,7 @@ namespace Revolution.Tests
             Assert.Equal(HudScene.OnScreen(hud, b.Tile(1, 4).transform.position), HudScene.Anchor(damage));
             b.Seconds(1.1f);
             Assert.Equal(0.4f, HudScene.HpFill(hud), 3);
+            Assert.Equal(new Vector2(0, 12), HudScene.Anchor((Component)SceneBuilder.Get(hud, "m_CombatHpBar"), "m_HumanBarRectTransform"));
             Assert.False(damage.gameObject.activeSelf);
 
             // The menu button's animation enters MenuIn; closing plays MenuOut, whose end restores.
@@ -211,6 +212,38 @@ namespace Revolution.Tests
             MessagingManager.Instance.DispatchEvent("GamePlay", CombatEvent.SHOW_HP_BAR, new ShowHpBarEvent(auto.m_UnitInfo, 3, true));
             b.Seconds(1.1f);
             Assert.Equal((pilotHp - 3) / (float)pilot.m_CurrentAttributeSet.m_HpMax, HudScene.HpFill(b.Hud), 3);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void PanelsAndHitNumbersShowWithTheirOptionalPartsLeftOut()
+        {
+            CombatScene.Setup setup = new CombatScene.Setup();
+            setup.Configure = () =>
+            {
+                // No arrow controller, no pilot group on the enemy inspect panel, no critical label.
+                HudScene.DressCombatHud();
+                foreach (UIArrowController arrows in Object.FindObjectsOfType<UIArrowController>())
+                {
+                    Object.DestroyImmediate(arrows.gameObject);
+                }
+                CombatUIController ui = Object.FindObjectOfType<CombatUIController>();
+                SceneBuilder.Set(SceneBuilder.Get(ui, "m_InspectEnemyInfoUI"), "m_DetailInfo", null);
+                foreach (HPChangeInfoComponent hp in ((Component)SceneBuilder.Get(ui, "m_InteractEnemyInfoUI")).GetComponentsInChildren<HPChangeInfoComponent>(true))
+                {
+                    SceneBuilder.Set(hp, "m_CriticalPercent", null);
+                }
+            };
+            setup.Squad[0] = CombatScene.Soldier().With(u => u.Stats = new StatusSet(5, 0, 25, 3, 1, 10, 10));
+            setup.Enemies.Add(new CombatScene.Enemy(CombatScene.Auto("Republic"), 2, 3) { Pilot = CombatScene.Pilot("Republic"), Target = false });
+            CombatScene.Battle b = CombatScene.Start(setup);
+
+            b.Tap(b.UnitAt(2, 3));
+            Assert.True(((Component)SceneBuilder.Get(b.UI, "m_InspectEnemyInfoUI")).gameObject.activeSelf);
+            b.Tap(b.Squad(0));
+            b.Tap(b.UnitAt(2, 3));
+            Assert.Equal(new[] { "20", "15" }, HudScene.BeforeAfter(HudScene.Panel(b, "m_InteractEnemyInfoUI", "BaseInfo")));
+            MessagingManager.Instance.DispatchEvent("GamePlay", CombatEvent.SHOW_FEEDBACK, new SimpleEvent(new UIFeedbackData("6", UIFeedbackType.DAMAGE)));
             Assert.Empty(EngineLoop.Exceptions);
         }
     }
@@ -270,6 +303,7 @@ namespace Revolution.Tests
             bar.gameObject.AddComponent<RectTransform>();
             SceneBuilder.Set(bar, "m_AnimationCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
             SceneBuilder.Set(bar, "m_AnimationDuration", 0.5f);
+            ((RectTransform)SceneBuilder.Get(bar, "m_HumanBarRectTransform")).anchoredPosition = new Vector2(0, 12);
             Animator animator = hud.GetComponent<Animator>();
             animator.AddStateBehaviour("MenuIn", ScriptableObject.CreateInstance<MenuInState>());
             animator.AddStateBehaviour("MenuOut", ScriptableObject.CreateInstance<MenuOutState>());

@@ -305,6 +305,21 @@ namespace Revolution.Tests
         }
 
         [Fact]
+        public void AWinShownAfterADefeatOnTheSameScreenStillShowsTheUnitReport()
+        {
+            CombatScene.Battle b = CombatScene.Start(OneOnOne());
+            CombatResultController result = Result(b);
+            CombatScene.Call(b.Hud, "ShowDefeat", b.Mission);
+            b.Mission.m_MissionAccomplished = true;
+            b.Hud.ShowVictory(b.Mission, b.Player);
+
+            result.BtNextScreen();
+            Assert.True(((Animator)SceneBuilder.Get(result, "m_Animator")).GetBool("Unit"));
+            Assert.IsType<Combat>(b.Game.GetCurrentState());
+            NoExceptions();
+        }
+
+        [Fact]
         public void RetreatingRollsBackTheXpOfTheBattleAndReturnsToTheMap()
         {
             EngineLoop.RegisterScene("SCN_MissionSelection", () => new GameObject("map"));

@@ -267,7 +267,10 @@ namespace Revolution.Game.UI
             // The shared builder is emptied before each use so earlier text does not carry over.
             m_StrCritical.Length = 0;
             m_StrCritical.Capacity = 0;
-            m_CriticalPercent.SetText(m_StrCritical.AppendFormat("{0}% {1}", Mathf.RoundToInt(critical * 100), criticText));
+            if (m_CriticalPercent)
+            {
+                m_CriticalPercent.SetText(m_StrCritical.AppendFormat("{0}% {1}", Mathf.RoundToInt(critical * 100), criticText));
+            }
         }
     }
 }

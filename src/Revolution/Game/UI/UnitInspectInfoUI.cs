@@ -105,8 +105,11 @@ namespace Revolution.Game.UI
                 {
                     // The detail group is activated and filled before the base group, so the pilot
                     // button is set up first.
-                    m_DetailInfo.gameObject.SetActive(true);
-                    m_DetailInfo.Show(autoController.m_Pilot, data);
+                    if (m_DetailInfo)
+                    {
+                        m_DetailInfo.gameObject.SetActive(true);
+                        m_DetailInfo.Show(autoController.m_Pilot, data);
+                    }
                     ShowDetailButton(autoController.m_Pilot, data);
                 }
                 else

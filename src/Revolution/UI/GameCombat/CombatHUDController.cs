@@ -310,6 +310,10 @@ namespace Revolution.UI.GameCombat
 
         public void ShowFeedback(UIFeedbackType type, string value, InteractionData interactionData)
         {
+            // Without a UIArrowController in the scene there is nothing to show the feedback on.
+            if (!m_UIArrowController)
+                return;
+
             // This builder is allocated per call and passed in; the feedback displays it through
             // SetText.
             StringBuilder characterKey = new StringBuilder();

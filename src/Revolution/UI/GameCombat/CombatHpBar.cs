@@ -61,9 +61,8 @@ namespace Revolution.UI.GameCombat
             SetValues(showHpBarEvent.m_UnitInfo, showHpBarEvent.m_Damage, showHpBarEvent.m_HitPilot);
 
             m_BarToFill = m_HumanBarImage;
-            // The bar is reset to the origin before animating, and the stored initial position is
-            // not restored.
-            m_HumanBarRectTransform.anchoredPosition = Vector2.zero;
+            // The bar goes back to the position stored in Init before animating.
+            m_HumanBarRectTransform.anchoredPosition = m_HumanBarInitialPosition;
 
             m_BarToFill.fillAmount = m_InitialFillAmount;
             float t = 0f;

@@ -93,8 +93,10 @@ namespace Revolution.UI.GameCombat
             m_CurrentResultScreen = ResultScreen.MISSION_REPORT;
             if (missionInfo.m_MissionAccomplished)
             {
-                // Reset per win so the unit report offers the ad again on each new result.
+                // Reset per win so the unit report offers the ad again on each new result, and
+                // an earlier defeat no longer skips it.
                 m_HasSeenAd = false;
+                m_MissionFailed = false;
                 PhaseInfo phase = playerInfo.CurrentPhase;
                 // Without a current phase the unit report keeps whatever it was last set up with.
                 if (phase != null)
@@ -105,7 +107,7 @@ namespace Revolution.UI.GameCombat
             }
             else
             {
-                // Never cleared here, so once a mission fails every later Next press on the
+                // Cleared again by the next win, so only a failed mission's Next press on the
                 // mission report ends the mission.
                 m_MissionFailed = true;
                 m_Animator.SetTrigger(m_MissionLoseHash);
