@@ -77,6 +77,7 @@ namespace Revolution.Tests
         {
             DeployGridButton button = SceneBuilder.Create<DeployGridButton>(name, parent);
             SceneBuilder.Add<Button>(button.gameObject);
+            ((Image)SceneBuilder.Get(button, "m_UnitImage")).gameObject.AddComponent<Animator>();
             return button;
         }
 
@@ -298,7 +299,7 @@ namespace Revolution.Tests
         [Fact]
         public void DeployListsTheSlotsUnitsByRoleAndTheCardsAndDragsChangeTheGrid()
         {
-            EnterDeploy();
+            EnterDeploy(phase => GameManager.Instance.UnitLibrary.Get(Team("Mountain"), Role("Rebel")).m_AnimatorController = new AnimatorOverrideController());
             UnitInfo sniper = Deployed[4], rebel = Deployed[2], secondRebel = Deployed[8];
             int cpLeft = 150 - SNIPER_CP - 2 * REBEL_CP;
             Assert.Equal(cpLeft.ToString(), CPShown);
@@ -336,6 +337,10 @@ namespace Revolution.Tests
             Assert.Same(rebel, Deployed[4]);
             Assert.Same(sniper, Grid[6].UnitInfo);
             Assert.Same(rebel, Grid[4].UnitInfo);
+            // The rebel's animation moves with it; the sniper's slot shows its sprite alone.
+            System.Func<int, RuntimeAnimatorController> playing = i => ((Image)SceneBuilder.Get(Grid[i], "m_UnitImage")).GetComponent<Animator>().runtimeAnimatorController;
+            Assert.Same(rebel.m_Data.m_AnimatorController, playing(4));
+            Assert.Null(playing(6));
             Assert.Equal(cpLeft.ToString(), CPShown);
 
             // Dropped back on the slot it came from, the unit stays there.
@@ -456,6 +461,11 @@ namespace Revolution.Tests
             Assert.Equal("DeployCardAttributes/card_attribute_ATTACK", ((Localize)SceneBuilder.Get(sharpshooter, "m_AttributeText")).Term);
             Assert.Equal("+3", ((TextMeshProUGUI)SceneBuilder.Get(sharpshooter, "m_incrementText")).text);
 
+            GameObject highlight = (GameObject)SceneBuilder.Get(sharpshooter, "m_SelectedButton");
+            Tap(sharpshooter.GetComponent<Button>());
+            Assert.True(highlight.activeSelf);
+            Tap(sharpshooter.GetComponent<Button>());
+            Assert.False(sharpshooter.Selected || highlight.activeSelf);
             Tap(sharpshooter.GetComponent<Button>());
             Button levelUp = (Button)SceneBuilder.Get(card, "m_LevelUpButton");
             Assert.True(levelUp.gameObject.activeSelf);
@@ -475,6 +485,29 @@ namespace Revolution.Tests
             JToken savedTalent = saved["m_Data"]["PlayerInfo"]["m_Phases"][1]["m_CurrentDeploy"][2]["m_TalentsSet"][sharpshooter.TalentID];
             Assert.Equal(LEVEL2_A, (string)savedTalent["m_TalentName"]);
             Assert.True((bool)savedTalent["m_Aquired"]);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void ATalentThatRaisesNoShownStatIsTakenAndTheCardShowsItsNewCost()
+        {
+            EnterDeploy(phase =>
+            {
+                LevelUpPending(phase);
+                ((TalentData[])SceneBuilder.Get(GameManager.Instance.TalentLibrary, "m_TalentData"))[0].m_Modifiers = new StatusSet { m_CP = -2 };
+            });
+            ShowTab("Rebel");
+            UnitCard card = CardOf(Deployed[2]);
+            Tap(CardButton(card));
+            EngineLoop.Run(40);
+            UnitSkillHolder thrifty = ((UnitSkillHolder[])SceneBuilder.Get(card, "m_SkillHolders")).Single(h => Deployed[2].m_TalentsSet[h.TalentID].m_TalentName == LEVEL2_A);
+            Tap(thrifty.GetComponent<Button>());
+            Button levelUp = (Button)SceneBuilder.Get(card, "m_LevelUpButton");
+            levelUp.onClick.AddListener(card.ShowFront);
+            Tap(levelUp);
+            EngineLoop.Run(90);
+
+            Assert.Equal((REBEL_CP - 2).ToString("00"), ((TextMeshProUGUI)SceneBuilder.Get(card, "m_CostText")).text);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

@@ -105,11 +105,14 @@ namespace Revolution.UI.GameDeploy
         }
 
         /// <summary>
-        /// Turns only the level-up state on and leaves the other states as they are.
+        /// Turns the level-up state on and the other states off.
         /// </summary>
         private void ShowLevelUp()
         {
             m_stateLevelUp.SetActive(true);
+            m_stateDeployed.SetActive(false);
+            m_stateSelected.SetActive(false);
+            m_stateBlocked.SetActive(false);
         }
 
         private void ShowDeployed()

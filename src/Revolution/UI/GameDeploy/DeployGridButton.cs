@@ -87,6 +87,11 @@ namespace Revolution.UI.GameDeploy
             // only as the fallback.
             if (unitInfo.m_Data.m_AnimatorController == null)
             {
+                // A controller left from an earlier unit would play over the sprite.
+                if (m_UnitAnimator)
+                {
+                    m_UnitAnimator.runtimeAnimatorController = null;
+                }
                 SetSprite(unitInfo.m_Data.m_ButtonSprite);
             }
             else

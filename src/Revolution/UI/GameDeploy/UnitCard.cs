@@ -281,7 +281,9 @@ namespace Revolution.UI.GameDeploy
                     var totalValue = value + currentValue;
                     // Counts the stat text up over 0.5s and then reloads the whole card. The
                     // reload resets sides and holders and recomputes the deploy state.
-                    DOTween.To(x => statusField.text = x.ToString("00"), currentValue, totalValue, 0.5f).SetEase(Ease.InCirc).OnComplete(() =>
+                    // A talent that raises none of the shown stats has no text to count up; the
+                    // card is still reloaded.
+                    DOTween.To(x => { if (statusField) statusField.text = x.ToString("00"); }, currentValue, totalValue, 0.5f).SetEase(Ease.InCirc).OnComplete(() =>
                     {
                         var isInDeploy = m_DeployController.IsInDeploy(this.UnitInfo);
                         LoadData(this.UnitInfo,isInDeploy);
@@ -425,11 +427,12 @@ namespace Revolution.UI.GameDeploy
 
         /// <summary>
         /// Reverses Compare: hides the switch indicators and then restores the normal button
-        /// context.
+        /// context. As in Compare, a card with no unit loaded keeps its button context.
         /// </summary>
         public override void ClearCompare() {
             EnableSwitchValues(false);
             base.ClearCompare();
+            if (UnitInfo == null) return;
             UpdateContext();
         }
     }

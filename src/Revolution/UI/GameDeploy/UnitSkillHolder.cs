@@ -57,12 +57,12 @@ namespace Revolution.UI.GameDeploy
         }
 
         /// <summary>
-        /// The click toggles Selected but never updates the highlight, and a click that deselects
-        /// calls nothing on the card. SetCard must be called first, or selecting throws.
+        /// The click toggles Selected and its highlight, and a click that deselects calls nothing
+        /// on the card. SetCard must be called first, or selecting throws.
         /// </summary>
         private void AquireSkill()
         {
-            Selected = !Selected;
+            SetSelected(!Selected);
 
             if (Selected == true)
             {
