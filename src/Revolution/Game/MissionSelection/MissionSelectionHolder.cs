@@ -54,11 +54,11 @@ namespace Revolution.Game.MissionSelection
 
         private void Start()
         {
-            // Searches again only when a badge was already found; this time the search skips
-            // inactive children, so a badge that has been hidden resets the field to null.
+            // Searches again only when a badge was already found; as in Init the search includes
+            // inactive children, so a badge hidden by the state is kept.
             if(m_RetakeLevel)
             {
-                m_RetakeLevel = this.GetComponentInChildren<RetakeLevel>();
+                m_RetakeLevel = this.GetComponentInChildren<RetakeLevel>(true);
             }
         }
 

@@ -181,7 +181,8 @@ namespace Revolution.Game.MissionSelection
             for (int i = 0; i < holders.Length; i++)
             {
                 holders[i].gameObject.SetActive(true);
-                // Path lines start hidden for every pin; this method never turns paths back on.
+                // Each pin's lines start hidden; its state turns them on for done or retaken
+                // missions.
                 holders[i].SetLines(false);
                 
                 MissionInfo info = missionInfos[i];
@@ -189,6 +190,7 @@ namespace Revolution.Game.MissionSelection
             }
 
             EnableLevelNames(phase, true);
+            EnablePath(phase, true);
             SetPhaseBackground(phase);
             RefreshMapAppearance();
             CenterMap();
