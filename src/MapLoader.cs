@@ -111,6 +111,12 @@ public class MapLoader : MonoBehaviour
             {
                 //load tileset xml config
                 XmlTilesetInfo tilesetInfo = LoadXmlTilesetInfo(tilesetSource.source);
+                // A tileset that failed to load is skipped; a tile naming one of its types then
+                // fails below and no map is left.
+                if (tilesetInfo == null)
+                {
+                    continue;
+                }
                 //all tiletypes
                 for (int i = 0; i < tilesetInfo.types.Length; i++)
                 {
