@@ -222,6 +222,49 @@ namespace Revolution.Tests
         }
 
         [Fact]
+        public void RangesAndLeadersPassAHoleInTheMapAndABuffStaysWhileTheOccupantsSideGivesIt()
+        {
+            // No tile at (3,4); a leader of each side (defence +2 around it) next to the enemy at (4,3).
+            LiderTalent lider = Talent<LiderTalent>("lider", 1);
+            lider.m_Modifiers = new StatusSet(0, 2, 0, 0, 0, 0, 0);
+            TileData hill = ScriptableObject.CreateInstance<TileData>();
+            hill.m_MoveCost = 1;
+            hill.m_ModifierSet = new StatusSet(0, 1, 0, 0, 0, 0, 0);
+            Setup setup = TwoAgainstOne();
+            setup.Squad[1] = Soldier();
+            setup.Terrain[(2, 3)] = hill;
+            setup.Squad[2] = Soldier().With(u => { u.Role = "Rebel"; u.BaseTalent = lider; });
+            setup.Enemies[0].X = 4;
+            setup.Enemies[0].Y = 3;
+            setup.Enemies.Add(new Enemy(Soldier("Republic").With(u => { u.Role = "Rebel"; u.BaseTalent = lider; }), 4, 4));
+            setup.Configure = () => GameObject.Find("Tile_3_4").SetActive(false);
+            Battle b = Start(setup);
+            UnitController ally = b.UnitAt(2, 3), enemy = b.UnitAt(4, 3);
+            Assert.Null(b.Tile(3, 4));
+            Assert.Equal(3, ally.m_UnitInfo.CurrentStatus.m_Defense);
+            Assert.Equal(2, enemy.m_UnitInfo.CurrentStatus.m_Defense);
+
+            // The soldier's range (move 3) goes round the hole and along the map's left edge.
+            b.Tap(b.Squad(0));
+            b.Frames(4);
+            Assert.Equal(DisplayType.Move, b.Shown(b.Tile(2, 5)));
+            Assert.Equal(DisplayType.Move, b.Shown(b.Tile(0, 5)));
+            b.Tap(b.Tile(7, 7));
+            b.Frames(4);
+
+            // The ally leader walks off: its side's buff leaves, the hill and the enemy leader's buff stay.
+            b.Tap(b.Squad(2));
+            b.Frames(4);
+            b.Tap(b.Tile(3, 0));
+            b.Frames(2);
+            Assert.True(b.Press(typeof(MoveAction)));
+            Assert.True(b.Until(() => b.PlayerTurnOpen && b.UnitAt(3, 0) != null, 300));
+            Assert.Equal(1, ally.m_UnitInfo.CurrentStatus.m_Defense);
+            Assert.Equal(2, enemy.m_UnitInfo.CurrentStatus.m_Defense);
+            NoErrors();
+        }
+
+        [Fact]
         public void AnAttackHurtsTheReceiverWhoCountersAndAKillFreesTheTileAndLevelsTheKillerUp()
         {
             Setup setup = new Setup();

@@ -169,8 +169,10 @@ namespace Revolution.Game.Map
                     x = tileOrigin.x + ((xyIndex / numberOfLinesInDirection) * xDirection);
                     y = tileOrigin.y + ((xyIndex % numberOfLinesInDirection) * yDirection);
 
-                    TileController possibleSpawnTile = m_Map[x, y];
-                    if (possibleSpawnTile.IsWalkable && !possibleSpawnTile.HasUnit)
+                    // A cell off the grid or with no tile is rejected like a blocked one.
+                    IntVector2 spawnPosition = new IntVector2(x, y);
+                    TileController possibleSpawnTile;
+                    if (TryGetTile(ref spawnPosition, out possibleSpawnTile) && possibleSpawnTile.IsWalkable && !possibleSpawnTile.HasUnit)
                     {
                         return possibleSpawnTile;
                     }
@@ -261,9 +263,8 @@ namespace Revolution.Game.Map
                 m_DisplayTileSelection.DisplayTile(m_CurrentSingleTileSelected, DisplayType.NotSelected);            
                 if (m_CurrentSingleTileSelected.HasUnit)
                 {
-                    // This shows the empty-vehicle marker again, rather than hiding it, when a
-                    // unit tile is deselected.
-                    TryToSetEmptyAutoIndicator(m_CurrentSingleTileSelected.m_UnitInTile, true);
+                    // Deselecting an empty vehicle's tile hides the marker its selection showed.
+                    TryToSetEmptyAutoIndicator(m_CurrentSingleTileSelected.m_UnitInTile, false);
                     TryToShowTarget(m_CurrentSingleTileSelected.m_UnitInTile);
                 }
                 m_CurrentSingleTileSelected = null;
@@ -556,8 +557,8 @@ namespace Revolution.Game.Map
         }
 
         /// <summary>
-        /// Returns false outside the grid. Inside it, the tile found can still be null where the
-        /// grid has no tile.
+        /// Returns false outside the grid and where the grid has no tile, so a true result always
+        /// gives a tile.
         /// </summary>
         internal bool TryGetTile(ref IntVector2 currentPosition, out TileController tileController)
         {
@@ -572,7 +573,7 @@ namespace Revolution.Game.Map
                 tileController = m_Map[x, y];
             }
 
-            return isInside;
+            return isInside && tileController != null;
         }
 
         /// <summary>
@@ -649,6 +650,7 @@ namespace Revolution.Game.Map
                 return TileRangeType.Move;
             }
 
+            int previousReach = neighbourTile.m_pathFinderValues.m_CurrentReach;
             if (currentTile != neighbourTile)
             {
                 // Reach is counted from the tile the search is expanding. When the neighbour is
@@ -666,9 +668,9 @@ namespace Revolution.Game.Map
                 return TileRangeType.Reach;
             }
 
-            // This undoes the increment above, so a rejected tile keeps its old reach for later
+            // This undoes the change above, so a rejected tile keeps its old reach for later
             // checks.
-            neighbourTile.m_pathFinderValues.m_CurrentReach--;
+            neighbourTile.m_pathFinderValues.m_CurrentReach = previousReach;
 
             return TileRangeType.None;
         }
@@ -703,11 +705,10 @@ namespace Revolution.Game.Map
                 {
                     isWalkabel = current.IsWalkable;
                 }
-                // A side that falls off the grid rejects the whole tile, even if another side
-                // would pass.
+                // A side that falls off the grid or on a hole is skipped; another side may pass.
                 if (!foundTile)
                 {
-                    return false;
+                    continue;
                 }
 
                 bool hasUnit = tileToVerify.HasUnit? current.HasUnit:false;

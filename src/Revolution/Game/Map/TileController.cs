@@ -162,10 +162,10 @@ namespace Revolution.Game.Map
         {
             m_TileInfo.RemoveUnitBuffing(unitBuffing);
 
-            // Occupant modifiers are dropped only once no unit of the removed buffer's side still
-            // buffs the tile.
-            if (HasUnit && !m_TileInfo.HaveModifier(unitBuffing))
-                m_UnitInTile.RemoveTileModifiers();
+            // The occupant loses the buff only once no unit of its own side still buffs the tile;
+            // it keeps the tile's own modifiers.
+            if (HasUnit && !m_TileInfo.HaveModifier(m_UnitInTile))
+                m_UnitInTile.AddTileModifiers();
         }
 
         /// <summary>
