@@ -128,18 +128,18 @@ namespace Revolution.Game.Map
         //set in which camera zoom will continue
         private bool VerifyZoom(float zoomFactor)
         {
-            // Positive zoom steps toward Far and negative toward Near, clamped to the ends of the
+            // Positive zoom steps toward Near and negative toward Far, clamped to the ends of the
             // enum; returns true only when the level changed.
             ZoomType oldZoomType = m_ZoomType;
             if (zoomFactor > 0)
             {
                 m_ZoomType--;
-                m_ZoomType = (ZoomType)Mathf.Clamp((int)m_ZoomType, (int)ZoomType.Far, (int)ZoomType.Near);
+                m_ZoomType = (ZoomType)Mathf.Clamp((int)m_ZoomType, (int)ZoomType.Near, (int)ZoomType.Far);
             }
             else if (zoomFactor < 0)
             {
                 m_ZoomType++;
-                m_ZoomType = (ZoomType)Mathf.Clamp((int)m_ZoomType, (int)ZoomType.Far, (int)ZoomType.Near);
+                m_ZoomType = (ZoomType)Mathf.Clamp((int)m_ZoomType, (int)ZoomType.Near, (int)ZoomType.Far);
             }
 
             if (oldZoomType != m_ZoomType)
@@ -156,9 +156,6 @@ namespace Revolution.Game.Map
                         m_CurrentZoomVal = m_ZoomConfig.m_NearZoom;
                         break;
                 }
-                // Runs after the switch and overwrites its result, so any change of level ends on
-                // the middle preset.
-                m_CurrentZoomVal = m_ZoomConfig.m_MiddleZoom;
                 return true;
             }
 
@@ -186,7 +183,8 @@ namespace Revolution.Game.Map
             // the rig.
             SetBorder(width, height);
 
-            // A small negative factor steps one level toward Near, which starts the entrance zoom.
+            // A small negative factor steps one level from the starting Near to Middle, which
+            // starts the entrance zoom.
             if (VerifyZoom(-0.1f))
             {
                 KillTweeners();
@@ -235,7 +233,6 @@ namespace Revolution.Game.Map
                 return;
             }
 
-            m_LastMovingVector = value;
             // Movement is accumulated across the gesture and reset on touch up, so the threshold
             // applies once per drag.
             m_DragMoving += value;
@@ -243,6 +240,9 @@ namespace Revolution.Game.Map
             {
                 return;
             }
+
+            // Only a drag past the threshold leaves a delta for the inertia on touch up.
+            m_LastMovingVector = value;
 
             // Drag takes over from any zoom tween still moving the rig.
             KillTweeners();

@@ -50,16 +50,16 @@ namespace Revolution.Game.Map
 
         public Transform GetInitialTransform()
         {
-            // Path entry 0 is the camera start point. Without it the container's own transform is
-            // used and a warning is logged.
-            if (m_Path.m_InitialPath.Length > 0 && m_Path.m_InitialPath[0] != null)
+            // Path entry 0 is the camera start point. Without it the container's own transform,
+            // or with no container this rig's own, is used and a warning is logged.
+            if (m_Path != null && m_Path.m_InitialPath.Length > 0 && m_Path.m_InitialPath[0] != null)
             {
                 return m_Path.m_InitialPath[0];
             }
             else
             {
                 Debug.LogWarning("TODO: Bypassing a bad configuration in Camera Path, but you need to select transforms to animate camera");
-                return m_Path.transform;
+                return m_Path != null ? m_Path.transform : transform;
             }
         }
 

@@ -676,9 +676,7 @@ namespace Revolution.Game.Map
                                 m_OpenSet.Add(neighbourTileInstanceId);
                                 neighbourTile.m_Parent = currentTile;
                                 neighbourTile.m_pathFinderValues.m_G = currentTile.m_pathFinderValues.m_G + 10;
-                                // F is built from the current tile's G and H rather than the
-                                // neighbour's own values.
-                                neighbourTile.m_pathFinderValues.m_F = currentTile.m_pathFinderValues.m_G + currentTile.m_pathFinderValues.m_H;
+                                neighbourTile.m_pathFinderValues.m_F = neighbourTile.m_pathFinderValues.m_G + neighbourTile.m_pathFinderValues.m_H;
                             }
                         }
                         else
