@@ -50,9 +50,8 @@ public class CombatFeedback : MonoBehaviour
 
     private IEnumerator Playing(Transform transform)
     {
-        // The count of clips on layer 0 is used as a number of seconds, so with one clip the text
-        // lasts about one second.
-        float t = m_Animator.GetCurrentAnimatorClipInfo(0).Length;
+        // The text lasts as long as the state playing on layer 0.
+        float t = m_Animator.GetCurrentAnimatorStateInfo(0).length;
         m_RectTransform.anchoredPosition = m_CombatHudController.AdjustPositionToResolution(transform.position);
         while (t > 0f)
         {

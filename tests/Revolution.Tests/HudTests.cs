@@ -167,6 +167,14 @@ namespace Revolution.Tests
             Assert.Equal(0.4f, HudScene.HpFill(hud), 3);
             Assert.False(damage.gameObject.activeSelf);
 
+            // A feedback whose clip lasts two seconds stays up for the whole clip.
+            damage.GetComponent<Animator>().SetClipLength(2f);
+            MessagingManager.Instance.DispatchEvent("GamePlay", CombatEvent.SHOW_FEEDBACK, new SimpleEvent(new UIFeedbackData("6", UIFeedbackType.DAMAGE)));
+            b.Seconds(1.5f);
+            Assert.True(damage.gameObject.activeSelf);
+            b.Seconds(0.6f);
+            Assert.False(damage.gameObject.activeSelf);
+
             // The menu button's animation enters MenuIn; closing plays MenuOut, whose end restores.
             hud.ShowMenu();
             b.Frames(1);

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): the Animator and its controller assets. There are no
 // clips or state graphs here; the Animator keeps its parameters and a current state that a test can
-// read, and plays each state as one clip of one second of game time.
+// read, and plays each state as one clip of one second of game time (or the length a test sets).
 using System;
 using System.Collections.Generic;
 
@@ -35,11 +35,19 @@ namespace UnityEngine
     {
         private readonly int m_NameHash;
         private readonly float m_NormalizedTime;
+        private readonly float m_Length;
 
-        internal AnimatorStateInfo(int nameHash, float normalizedTime)
+        internal AnimatorStateInfo(int nameHash, float normalizedTime, float length)
         {
             m_NameHash = nameHash;
             m_NormalizedTime = normalizedTime;
+            m_Length = length;
+        }
+
+        /// <summary>The state's length in seconds.</summary>
+        public float length
+        {
+            get { return m_Length; }
         }
 
         /// <summary>Loops played so far: 0.5 is half way through the first, 1.2 into the second.</summary>
@@ -54,10 +62,6 @@ namespace UnityEngine
         }
     }
 
-    public struct AnimatorClipInfo
-    {
-    }
-
     /// <summary>
     /// Bools and triggers are kept by name hash. A trigger stays set (GetBool reads it as true, as
     /// Unity's trigger parameters read) until ResetTrigger or until the animator takes it: each
@@ -68,7 +72,7 @@ namespace UnityEngine
     /// </summary>
     public class Animator : Behaviour
     {
-        private const float k_StateLength = 1f;
+        private float m_StateLength = 1f;
 
         private static readonly List<Animator> s_Animators = new List<Animator>();
 
@@ -193,6 +197,15 @@ namespace UnityEngine
             m_ExitTransitions[StringToHash(from)] = StringToHash(to);
         }
 
+        /// <summary>
+        /// Not Unity API (the controller asset holds this): the length in seconds of the clip that
+        /// each state of this animator plays, one second unless set.
+        /// </summary>
+        public void SetClipLength(float seconds)
+        {
+            m_StateLength = seconds;
+        }
+
         private void CallBehaviours(bool enter)
         {
             List<StateMachineBehaviour> behaviours;
@@ -223,13 +236,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo(m_StateHash, m_StateTime / k_StateLength);
-        }
-
-        /// <summary>The current state's clip: every state plays one.</summary>
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
-        {
-            return new AnimatorClipInfo[1];
+            return new AnimatorStateInfo(m_StateHash, m_StateTime / m_StateLength, m_StateLength);
         }
 
         public bool IsInTransition(int layerIndex)
@@ -248,7 +255,7 @@ namespace UnityEngine
             }
             m_StateTime += deltaTime;
             int next;
-            if (m_StateTime >= k_StateLength && m_ExitTransitions.TryGetValue(m_StateHash, out next))
+            if (m_StateTime >= m_StateLength && m_ExitTransitions.TryGetValue(m_StateHash, out next))
             {
                 Play(next);
             }
