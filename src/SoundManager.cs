@@ -33,6 +33,9 @@ public class SoundManager:MonoBehaviour{
     /// </summary>
     public void Clear()
     {
+        foreach (GameObject group in m_DynamicSoundGroups.Values) {
+            Destroy(group);
+        }
         m_DynamicSoundGroups.Clear();
         Resources.UnloadUnusedAssets();
     }
