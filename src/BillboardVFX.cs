@@ -288,7 +288,7 @@ public class BillboardVFX : MonoBehaviour
     //-----------------------------------------------------------------------------------------------------------
     public void Pause()
     {
-        // Only the flag changes. The coroutine and the elapsed time are left as they are.
+        // Only the flag changes: CallVFX holds the elapsed time until IsPlaying is set again.
         if (m_EffectCoroutine != null)
         {
             m_IsPlaying = false;
@@ -325,6 +325,13 @@ public class BillboardVFX : MonoBehaviour
         while (true)
         {
             float _deltaTime = Time.deltaTime;
+
+            if (!m_IsPlaying)
+            {
+                // Paused: the effect waits here without advancing.
+                yield return null;
+                continue;
+            }
 
             if(loop)
             {
