@@ -83,6 +83,8 @@ public class BillboardVFX : MonoBehaviour
 
     float m_ElapsedTime = 0f;
 
+    Mesh m_Mesh = null;
+
     Coroutine m_EffectCoroutine = null;
 
     bool m_IsPlaying = false;
@@ -165,8 +167,12 @@ public class BillboardVFX : MonoBehaviour
             }
         }
 
+        // The mesh of an earlier call is cleared and filled again rather than left behind.
+        if (m_Mesh == null)
+            m_Mesh = new Mesh();
+
         Mesh mesh;
-        mesh = m_MeshFilter.sharedMesh = new Mesh();
+        mesh = m_MeshFilter.sharedMesh = m_Mesh;
         mesh.name = gameObject.name;
         mesh.Clear();
         // Vertices are assigned before triangles so every index is in range when the triangles are
