@@ -414,6 +414,11 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest, Material mat)
         {
         }
+
+        /// <summary>Copies nothing: no image is rendered here.</summary>
+        public static void Blit(Texture source, RenderTexture dest)
+        {
+        }
     }
 
     /// <summary>Draw calls draw nothing and keep nothing.</summary>
