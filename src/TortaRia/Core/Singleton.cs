@@ -64,7 +64,11 @@ namespace TortaRia.Core
 
         void OnDestroy()
         {
-            m_IsApplicationQuitting = true;
+            // A duplicate destroying itself leaves the instance and the flag alone.
+            if (_Instance == this)
+            {
+                m_IsApplicationQuitting = true;
+            }
         }
     }
 }
