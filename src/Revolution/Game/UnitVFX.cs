@@ -80,6 +80,17 @@ namespace Revolution.Game
         }
 
         /// <summary>
+        /// The material copies made by reading .material are this unit's, so they go with it.
+        /// </summary>
+        void OnDestroy()
+        {
+            for (int i = 0; i < renderers.Length; i++)
+            {
+                Destroy(renderers[i].sharedMaterial);
+            }
+        }
+
+        /// <summary>
         /// Copies animated fields to the shader only while m_IsAnimating is set, so animation clips
         /// must toggle it on for changes to show.
         /// </summary>
