@@ -44,8 +44,7 @@ namespace Revolution.Game.AI
 			{
 				minHPTreshold = hpRatio;
 				
-				if (CheckIsInFilter(unit))
-					m_FilteredUnits.Insert(0, currentTile);
+				m_FilteredUnits.Insert(0, currentTile);
 			}
 			else
 			{

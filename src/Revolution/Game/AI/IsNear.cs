@@ -34,8 +34,7 @@ namespace Revolution.Game.AI
 			if (distance < minDistance && CheckIsInFilter(current.m_UnitInTile))
 			{
 				minDistance = distance;
-				if (CheckIsInFilter(current.m_UnitInTile))
-					m_FilteredUnits.Insert(0, current);
+				m_FilteredUnits.Insert(0, current);
 			}
 			else
 			{

@@ -105,8 +105,6 @@ namespace Revolution.Game.Unit
             {
                 shortName = fullName;
             }
-            fullName = fullName.Replace("\r", string.Empty);
-            shortName = shortName.Replace("\r", string.Empty);
         }
 
         /// <summary>
