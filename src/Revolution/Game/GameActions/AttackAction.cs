@@ -210,8 +210,8 @@ namespace Revolution.Game.GameActions
         /// </summary>
         protected override void ConsumeCoast(InteractionData interactionData)
         {
-            UnitController m_Performer = interactionData.m_Performer;
-            m_Performer.ConsumeActionWithCost();
+            UnitController performer = interactionData.m_Performer;
+            performer.ConsumeActionWithCost();
         }
 
         /// <summary>

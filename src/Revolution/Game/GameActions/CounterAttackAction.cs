@@ -38,10 +38,10 @@ namespace Revolution.Game.GameActions
             // goes on.
             if (m_Receiver.IsAuto)
             {
-                AutoController m_ReceiverAutoController = (AutoController)m_Receiver;
+                AutoController receiverAuto = (AutoController)m_Receiver;
 
                 // Do not counter attack if the turret is not occupied.
-                if (m_ReceiverAutoController.IsOccupied)
+                if (receiverAuto.IsOccupied)
                 {
                     interactionData.m_Performer.StartCoroutine(CounterAttackRoutine(interactionData, callBack));
                 }

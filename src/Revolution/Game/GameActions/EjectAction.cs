@@ -11,8 +11,8 @@ namespace Revolution.Game.GameActions
 
         protected override void ConsumeCoast(InteractionData interactionData)
         {
-            UnitController m_Performer = interactionData.m_Performer;
-            m_Performer.ConsumeActionWithCost();
+            UnitController performer = interactionData.m_Performer;
+            performer.ConsumeActionWithCost();
         }
 
         protected override void OnPerform(InteractionData interactionData, System.Action callBack)

@@ -35,10 +35,10 @@ namespace Revolution.Game.GameActions
         {
             ///Healer healing animation
             m_Performer.m_StateController.ChangeState(m_Performer.m_StateController.m_HealState);
-            CastState m_HealerCastState = m_Performer.m_StateController.m_HealState as CastState;
-            if (m_HealerCastState != null)
+            CastState castState = m_Performer.m_StateController.m_HealState as CastState;
+            if (castState != null)
             {
-                m_HealerCastState.Cast(m_Receiver.transform.position, m_Performer.transform.position);
+                castState.Cast(m_Receiver.transform.position, m_Performer.transform.position);
             }
 
             ///Receptor getting heal animation

@@ -27,8 +27,8 @@ namespace Revolution.Game.GameActions
 
         protected override void ConsumeCoast(InteractionData interactionData)
         {
-            UnitController m_Performer = interactionData.m_Performer;
-            m_Performer.ConsumeActionWithNoCost();
+            UnitController performer = interactionData.m_Performer;
+            performer.ConsumeActionWithNoCost();
         }
 
         protected override void OnPerform(InteractionData interactionData, Action callBack)
@@ -51,10 +51,10 @@ namespace Revolution.Game.GameActions
         /// An ally soldier that passes through any forest tile, matched by name, counts once toward
         /// the achievement.
         /// </summary>
-        private void DistributeAchievements(UnitController m_Performer, List<TileController> path)
+        private void DistributeAchievements(UnitController performer, List<TileController> path)
         {
-            if (m_Performer.IsAlly(Alignment.ALLY) && 
-                m_Performer.m_UnitData.m_Role == GameManager.Instance.RoleLayerManager.NameToLayer("Soldier"))
+            if (performer.IsAlly(Alignment.ALLY) && 
+                performer.m_UnitData.m_Role == GameManager.Instance.RoleLayerManager.NameToLayer("Soldier"))
             {
                 int desiredTiles = 0;
                 foreach(TileController tile in path)
@@ -122,11 +122,11 @@ namespace Revolution.Game.GameActions
                 int previousIndex = index - 1;
                 // Facing comes from the previous tile, or from the start tile at the first
                 // waypoint.
-                Vector3 componentTransformPosition = previousIndex >= 0 ? path[previousIndex].transform.position : m_UnitController.m_Tile.transform.position;
+                Vector3 previousPosition = previousIndex >= 0 ? path[previousIndex].transform.position : m_UnitController.m_Tile.transform.position;
                 // A move state that is not a CastState casts nothing; the unit still moves.
                 if (moveState != null)
                 {
-                    moveState.Cast(currentTile.transform.position, componentTransformPosition);
+                    moveState.Cast(currentTile.transform.position, previousPosition);
                 }
                 // The unit leaves its old tile at each step and takes the new one only if it is
                 // empty, so it never overwrites another unit.

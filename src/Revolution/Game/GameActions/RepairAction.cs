@@ -30,10 +30,10 @@ namespace Revolution.Game.GameActions
         {
             ///Healer Repair animation
             m_Performer.m_StateController.ChangeState(m_Performer.m_StateController.m_RepairState);
-            CastState m_HealerCastState = m_Performer.m_StateController.m_RepairState as CastState;
-            if (m_HealerCastState != null)
+            CastState castState = m_Performer.m_StateController.m_RepairState as CastState;
+            if (castState != null)
             {
-                m_HealerCastState.Cast(m_Receiver.transform.position, m_Performer.transform.position);
+                castState.Cast(m_Receiver.transform.position, m_Performer.transform.position);
             }
 
 

@@ -12,17 +12,17 @@ namespace Revolution.Game.GameActions
     {
         protected override void ConsumeCoast(InteractionData interactionData)
         {
-            UnitController m_Performer = interactionData.m_Performer;
-            m_Performer.ConsumeActionWithCost();
+            UnitController performer = interactionData.m_Performer;
+            performer.ConsumeActionWithCost();
         }
 
         protected override void OnPerform(InteractionData interactionData, Action callBack)
         {
-            UnitController m_Performer = interactionData.m_Performer;
+            UnitController performer = interactionData.m_Performer;
             // Both consume calls follow the cost already spent in ConsumeCoast, so the unit is
             // left with nothing to spend.
-            m_Performer.ConsumeActionWithCost();
-            m_Performer.ConsumeActionWithNoCost();
+            performer.ConsumeActionWithCost();
+            performer.ConsumeActionWithNoCost();
 
             interactionData.m_Actions.Clear();
 
