@@ -67,7 +67,7 @@ namespace Revolution.Game.GameActions
                 false,
                 true);
 
-            Revolution.Game.Map.TileController performerTile = m_Performer.m_UnitInfo.m_Controller.m_Tile;
+            TileController performerTile = m_Performer.m_UnitInfo.m_Controller.m_Tile;
 
             // Towers use their own CanCounterAttack check against the attacker's tile.
             if (m_Receiver is TowerController)

@@ -17,7 +17,7 @@ namespace Revolution.Game.GameActions
 
         protected override void OnPerform(InteractionData interactionData, System.Action callBack)
         {
-            AutoController autoPerformer = (AutoController)(interactionData.m_Performer);
+            AutoController autoPerformer = (AutoController)interactionData.m_Performer;
 
             // The pilot is read before ejecting, so it is still available after EjectAuto.
             UnitController pilot = autoPerformer.m_Pilot;

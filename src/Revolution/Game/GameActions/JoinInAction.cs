@@ -23,8 +23,8 @@ namespace Revolution.Game.GameActions
 
         protected override void OnPerform(InteractionData interactionData, Action callBack)
         {
-            HumanController humanPerformer = (HumanController)(interactionData.m_Performer);
-            AutoController autoReceiver = (AutoController)(interactionData.m_Receiver.m_UnitInTile);
+            HumanController humanPerformer = (HumanController)interactionData.m_Performer;
+            AutoController autoReceiver = (AutoController)interactionData.m_Receiver.m_UnitInTile;
 
             if (humanPerformer.IsAlly(Alignment.ALLY))
             {
@@ -46,7 +46,7 @@ namespace Revolution.Game.GameActions
             Singleton<MessagingManager>.Instance.DispatchEvent(
                        "GamePlay",
                        CombatEvent.JOIN_IN_ACION,
-                       (SimpleEvent)null);
+                       null);
 
             autoReceiver.m_StateController.ChangeState(autoReceiver.m_StateController.m_JoinInState);
             autoReceiver.JoinIn(humanPerformer);

@@ -19,7 +19,7 @@ namespace Revolution.Game.Unit
     {
         [HideInInspector] public UnitInfo m_UnitInfo;
         
-        internal Map.TileController m_Tile;
+        internal TileController m_Tile;
         /// <summary>
         /// Keyed by the hash of each action's runtime Type, so a unit can hold at most one action
         /// of any given class; Dictionary.Add throws on a duplicate.

@@ -8,7 +8,7 @@ namespace Revolution.Game.Data.Mission
     {
         public DefeatDescriptor()
         {
-            m_Type = MissionGoalDescriptor.GoalType.Defeat;
+            m_Type = GoalType.Defeat;
         }
     }
 }
