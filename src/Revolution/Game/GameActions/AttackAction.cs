@@ -146,12 +146,12 @@ namespace Revolution.Game.GameActions
                     GameManager.Instance.PlayService.IncrementAchievement("YOUR_ACHIEVEMENT_ID_OCCULTIST", null);
                 }
 
-                if (m_Performer.m_UnitData.m_PrefebId == 38)
+                if ((PoolEnum)m_Performer.m_UnitData.m_PrefebId == PoolEnum.Her_AdoSniper)
                 {
                     GameManager.Instance.PlayService.IncrementAchievement("YOUR_ACHIEVEMENT_ID_MONEY_LAUNDERING", null);
                 }
 
-                if (m_Performer.m_UnitData.m_PrefebId == 45)
+                if ((PoolEnum)m_Performer.m_UnitData.m_PrefebId == PoolEnum.Rep_OsoCampaign)
                 {
                     GameManager.Instance.PlayService.IncrementAchievement("YOUR_ACHIEVEMENT_ID_ARMS_DEALER", null);
                 }

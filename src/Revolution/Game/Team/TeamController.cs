@@ -718,8 +718,8 @@ namespace Revolution.Game.Team
 
         /// <summary>
         /// A hero pilot maps to the Mountain team when the prefab is Her_AdoSniper, and to
-        /// Sovereigns otherwise. Vehicle prefab 45 always maps to Republic. The vehicle data is
-        /// then looked up by team and role.
+        /// Sovereigns otherwise. The Rep_OsoCampaign vehicle always maps to Republic. The vehicle
+        /// data is then looked up by team and role.
         /// </summary>
         public UnitController AcquireAuto( UnitController auto,  UnitController pilot )
         {
@@ -736,7 +736,7 @@ namespace Revolution.Game.Team
                     team = GameManager.Instance.TeamLayerManager.NameToLayer( "Sovereigns" );
             }
 
-            if(auto.m_UnitData.m_PrefebId == 45)
+            if(( PoolEnum )auto.m_UnitData.m_PrefebId == PoolEnum.Rep_OsoCampaign)
             {
                 team = GameManager.Instance.TeamLayerManager.NameToLayer("Republic");
             }
