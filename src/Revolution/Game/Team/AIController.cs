@@ -21,7 +21,7 @@ namespace Revolution.Game.Team
             private AIDebug m_Debug;
             private bool m_Debugging;
             private HashSet<TileController> m_AllUnitTiles;
-            private Type moveType = typeof(MoveAction);
+            private Type m_MoveType = typeof(MoveAction);
         #endregion fields
 
             #region protected methods (2)
@@ -175,7 +175,7 @@ namespace Revolution.Game.Team
                                 if (path != null && path.Count > 0)
                                 {
                                     m_InteractionData.m_CurrentPath = path;
-                                    m_InteractionData.m_Actions.Add(this.moveType);
+                                    m_InteractionData.m_Actions.Add(m_MoveType);
                                 }
                                 else
                                 {
@@ -186,7 +186,7 @@ namespace Revolution.Game.Team
 
                             // A pure move decision already queued the move above, so adding its
                             // type again would queue the move twice.
-                            if (this.moveType != unitDecision.GetDecisionType())
+                            if (m_MoveType != unitDecision.GetDecisionType())
                             {
                                 m_InteractionData.m_Actions.Add(unitDecision.GetDecisionType());
                             }
@@ -340,13 +340,13 @@ namespace Revolution.Game.Team
                         IntVector2 positon = new IntVector2((int)enemiesSpawnDatas[i].m_Position.x, (int)enemiesSpawnDatas[i].m_Position.y);
                         if (combat.m_MapController.TryGetTile(ref positon, out tile))
                         {
-                            int ithMinus1 = i - 1;
+                            int previousIndex = i - 1;
                             // In retake missions, a unit may be moved to a random neighbour tile,
                             // decided by the random-range flag of the previous spawn entry, not
                             // its own. The first entry is never moved.
-                            if (combat.IsRetakeMission && i > 0 && enemiesSpawnDatas[ithMinus1].m_HasRandomRange)
+                            if (combat.IsRetakeMission && i > 0 && enemiesSpawnDatas[previousIndex].m_HasRandomRange)
                             {
-                                spawnSucces = GetRandomNeighbourTile(combat, enemiesSpawnDatas[ithMinus1], spawnController.m_Asset.m_ProbalityOfSpawnInNeighbour, ref tile, ref spawnSucces);
+                                spawnSucces = GetRandomNeighbourTile(combat, enemiesSpawnDatas[previousIndex], spawnController.m_Asset.m_ProbalityOfSpawnInNeighbour, ref tile, ref spawnSucces);
                             }
 
                             unitsTiles[i] = tile;

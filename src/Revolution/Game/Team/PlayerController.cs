@@ -228,7 +228,7 @@ namespace Revolution.Game.Team
 
             public IEnumerator<UnitController> GetCurrentUnitEnumerator()
             {
-                int _currentIndex = 0;
+                int currentIndex = 0;
                 while (true)
                 {
                     // An empty active list yields null, which SelectNewUnit skips; the enumerator
@@ -241,22 +241,22 @@ namespace Revolution.Game.Team
 
                     // The index is wrapped on every pass because the active list can shrink
                     // between calls.
-                    if (_currentIndex >= m_ActiveUnits.Count)
-                        _currentIndex = 0;
+                    if (currentIndex >= m_ActiveUnits.Count)
+                        currentIndex = 0;
 
                     // With one active unit, that unit is yielded twice per loop, once here and
                     // once below, so each MoveNext keeps returning it.
                     if (m_ActiveUnits.Count == 1)
                     {
-                        _currentIndex = 0;
-                        yield return m_ActiveUnits[_currentIndex];
+                        currentIndex = 0;
+                        yield return m_ActiveUnits[currentIndex];
                     }
 
-                    yield return m_ActiveUnits[_currentIndex];
+                    yield return m_ActiveUnits[currentIndex];
 
-                    _currentIndex++;
-                    if (_currentIndex >= m_ActiveUnits.Count)
-                        _currentIndex = 0;
+                    currentIndex++;
+                    if (currentIndex >= m_ActiveUnits.Count)
+                        currentIndex = 0;
                 }
             }
 

@@ -225,7 +225,7 @@ namespace Revolution.Game.Team
                     var autoController = ( AutoController )unitsInfo[ i ].m_Controller;
                     if( !autoController.IsOccupied )
                     {
-                        m_AllAutos.Add( ( AutoController )unitsInfo[ i ].m_Controller );
+                        m_AllAutos.Add( autoController );
                     }
                 }
             }
@@ -345,14 +345,14 @@ namespace Revolution.Game.Team
         {
             unit.gameObject.name = unit.gameObject.name.Replace( "(Clone)", string.Empty );
             // Name becomes alignment, prefab name and active-count index, for example
-            // "PLAYER_Soldier (3)".
+            // "ALLY_Soldier (3)".
             unit.gameObject.name = m_Alignment + "_" + unit.gameObject.name + " (" + m_ActiveUnits.Count + ")";
             unit.transform.parent = m_UnitHolder.transform;
             unit.m_UnitInfo = info;
             unit.m_UnitInfo.m_Alignment = m_Alignment;
 
             // Death routes back to this team's OnUnitDie.
-            unit.OnUnitDie = new Action<UnitController>(OnUnitDie);
+            unit.OnUnitDie = OnUnitDie;
             if( unit.IsAuto && info.m_PilotInfo == null )
             {
                 m_CombatController.m_CombatHUD.GiveArrowToAuto( (AutoController)unit );
@@ -606,8 +606,7 @@ namespace Revolution.Game.Team
             if( m_ActiveUnits.Count == 0 )
                 return null;
 
-            UnitController lastPerformed = m_ActiveUnits[ m_ActiveUnits.Count - 1 ];
-            return lastPerformed;
+            return m_ActiveUnits[ m_ActiveUnits.Count - 1 ];
         }
 
         /// <summary>
@@ -723,9 +722,7 @@ namespace Revolution.Game.Team
         /// </summary>
         public UnitController AcquireAuto( UnitController auto,  UnitController pilot )
         {
-            int team;
-
-            team = pilot.m_UnitInfo.m_Team;
+            int team = pilot.m_UnitInfo.m_Team;
 
             if( team == GameManager.Instance.TeamLayerManager.NameToLayer( "Heroe" ) )
             {
