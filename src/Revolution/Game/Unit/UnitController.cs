@@ -489,14 +489,14 @@ namespace Revolution.Game.Unit
         {
             if (m_UnitInfo == null || m_UnitInfo.m_TalentsSet == null) return false;
             
-            int got = m_UnitInfo.m_TalentsSet.Count;
+            int count = m_UnitInfo.m_TalentsSet.Count;
             
-            for(int i = 0; i < got; i ++)
+            for(int i = 0; i < count; i ++)
             {
                 if (m_UnitInfo != null)
                 {
-                    var t = m_UnitInfo.m_TalentsSet[i].m_Data;
-                    if (t.GetType() == type)
+                    var talentData = m_UnitInfo.m_TalentsSet[i].m_Data;
+                    if (talentData.GetType() == type)
                         return true;
                 }
             }

@@ -69,7 +69,7 @@ namespace Revolution.Game.Unit
             get
             {
                 // The level bonus is scaled by levels above 1; at level 3 a bonus of 2 HP adds 4.
-                return m_BaseStatus + m_BaseStatusSort + (float)(m_CurrentLevel - 1) * m_LevelModifier;
+                return m_BaseStatus + m_BaseStatusSort + (m_CurrentLevel - 1) * m_LevelModifier;
             }
         }
 
@@ -169,10 +169,10 @@ namespace Revolution.Game.Unit
 
             if (m_Data.m_BaseTalent)
             {
-                var bt = new TalentInfo(m_Data.m_BaseTalent.m_TalentName);
-                bt.m_Aquired = true;
-                bt.m_Available = false;
-                m_TalentsSet.Add(bt);
+                var baseTalent = new TalentInfo(m_Data.m_BaseTalent.m_TalentName);
+                baseTalent.m_Aquired = true;
+                baseTalent.m_Available = false;
+                m_TalentsSet.Add(baseTalent);
             }
 
         

@@ -108,12 +108,10 @@ namespace Revolution.Game.Unit
                 {
                     if (portraitId < 0)
                     {
-                        int randIndex = Random.Range(0, m_Portraits[i].m_SpritesRef.Length);
-                        portraitId = randIndex;
+                        portraitId = Random.Range(0, m_Portraits[i].m_SpritesRef.Length);
                     }
                     string spriteRef = m_Portraits[i].m_SpritesRef[portraitId].m_DeploySpriteRef;
-                    Sprite sprite = Resources.Load <Sprite>(spriteRef);
-                    return sprite;
+                    return Resources.Load<Sprite>(spriteRef);
                 }
             }
             return null;
@@ -131,12 +129,10 @@ namespace Revolution.Game.Unit
                 {
                     if (portraitId < 0)
                     {
-                        int randIndex = Random.Range(0, m_Portraits[i].m_SpritesRef.Length);
-                        portraitId = randIndex;
+                        portraitId = Random.Range(0, m_Portraits[i].m_SpritesRef.Length);
                     }
                     string spriteRef = m_Portraits[i].m_SpritesRef[portraitId].m_RewardSpriteRef;
-                    Sprite sprite = Resources.Load <Sprite>(spriteRef);
-                    return sprite;
+                    return Resources.Load<Sprite>(spriteRef);
                 }
             }
             return null;

@@ -73,7 +73,7 @@ namespace Revolution.Game.Unit
         /// </summary>
         private void ResetList(out List<string> list, TextAsset baseList)
         {
-            list = baseList.text.Split(new char[] { '\n', '\r' }, System.StringSplitOptions.RemoveEmptyEntries).ToList<string>();
+            list = baseList.text.Split(new char[] { '\n', '\r' }, System.StringSplitOptions.RemoveEmptyEntries).ToList();
         }
 
         /// <summary>
