@@ -18,7 +18,7 @@ namespace Revolution.Game.AI
         {   
             TileController unitTile = intelligence.m_Unit.m_Tile;
             int move = (int) intelligence.m_Unit.m_UnitInfo.CurrentStatus.m_Move;
-            int reach = (int) intelligence.m_Unit.m_UnitInfo.CurrentStatus.m_Reach;;
+            int reach = (int) intelligence.m_Unit.m_UnitInfo.CurrentStatus.m_Reach;
             PathFinder map = intelligence.m_MapController.m_PathFinder;
 
             if (map.FindMoveAndReachNeighbours(unitTile, move, reach))

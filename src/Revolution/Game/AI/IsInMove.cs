@@ -53,15 +53,14 @@ namespace Revolution.Game.AI
 			if (tileContent == null)
 				return;
 			
-			var tile = currentTile;
-			var verifyMove = m_CurrentMove != null && m_CurrentMove.Contains(tile);
+			var verifyMove = m_CurrentMove != null && m_CurrentMove.Contains(currentTile);
 
 			// Only occupied tiles inside the move area that pass the filter count; the nearest one
 			// so far goes to the front of the list.
 			if (verifyMove && CheckIsInFilter(tileContent))
 			{
 				var fromTile = intelligence.m_Unit.m_Tile;
-				var distance = intelligence.m_MapController.CalculateGridDistance(fromTile, tile);
+				var distance = intelligence.m_MapController.CalculateGridDistance(fromTile, currentTile);
 				if (distance < m_MinDistance)
 				{
 					m_MinDistance = distance;

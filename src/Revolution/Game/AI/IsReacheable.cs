@@ -64,9 +64,8 @@ namespace Revolution.Game.AI
             if (tileContent == null)
                 return;
 
-            var tile = currentTile;
-            var verifyMove = m_CurrentMove != null && m_CurrentMove.Contains(tile);
-            var verifyReach = m_CurrentReach != null && m_CurrentReach.Contains(tile);
+            var verifyMove = m_CurrentMove != null && m_CurrentMove.Contains(currentTile);
+            var verifyReach = m_CurrentReach != null && m_CurrentReach.Contains(currentTile);
 
             // A tile counts if the unit can either step onto it or hit it from some tile it can
             // reach.
@@ -75,7 +74,7 @@ namespace Revolution.Game.AI
                 if (CheckIsInFilter(tileContent))
                 {
                     var fromTile = intelligence.m_Unit.m_Tile;
-                    var distance = intelligence.m_MapController.CalculateGridDistance(fromTile, tile);
+                    var distance = intelligence.m_MapController.CalculateGridDistance(fromTile, currentTile);
                     // Keeps the closest filtered unit at index 0 so the decision's target is the
                     // nearest one.
                     if (distance < m_MinDistance)
