@@ -72,10 +72,10 @@ namespace Revolution.Game.Cinematics
 
         public void Play()
         {
-            m_Volume = DarkTonic.MasterAudio.MasterAudio.PlaylistMasterVolume;
-            DarkTonic.MasterAudio.MasterAudio.FadeAllPlaylistsToVolume(0f, 0.2f);
+            m_Volume = MasterAudio.PlaylistMasterVolume;
+            MasterAudio.FadeAllPlaylistsToVolume(0f, 0.2f);
             // Plays the video's own audio at the saved music volume while the playlists fade to 0.
-            m_videoplayer.SetDirectAudioVolume((ushort)0, m_Volume);
+            m_videoplayer.SetDirectAudioVolume(0, m_Volume);
 
             if (m_videoplayer != null && !m_videoplayer.isPlaying)
             {
@@ -91,7 +91,7 @@ namespace Revolution.Game.Cinematics
         /// </summary>
         public void Finish(bool finished = false)
         {
-            DarkTonic.MasterAudio.MasterAudio.FadeAllPlaylistsToVolume(m_Volume, 0.6f);
+            MasterAudio.FadeAllPlaylistsToVolume(m_Volume, 0.6f);
 
             if (m_Callback != null)
             {

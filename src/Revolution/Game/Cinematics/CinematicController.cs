@@ -89,8 +89,8 @@ namespace Revolution.Game.Cinematics
         /// </summary>
         private System.Collections.IEnumerator PlayCinematicRoutine(CinematicData data, Action callback)
         {
-            float volume = DarkTonic.MasterAudio.MasterAudio.PlaylistMasterVolume;
-            DarkTonic.MasterAudio.MasterAudio.FadeAllPlaylistsToVolume(0, 0.2f);
+            float volume = MasterAudio.PlaylistMasterVolume;
+            MasterAudio.FadeAllPlaylistsToVolume(0, 0.2f);
 
             AnalyticsEvent.CutsceneStart(data.name);
             SoundController.SoundData soundData = VolumeHelper.SoundData;
@@ -135,7 +135,7 @@ namespace Revolution.Game.Cinematics
             {
                 VolumeHelper.ApplyMute(soundIsMuted);
             }
-            DarkTonic.MasterAudio.MasterAudio.FadeAllPlaylistsToVolume(volume, 0.5f);
+            MasterAudio.FadeAllPlaylistsToVolume(volume, 0.5f);
         }
 
         private Cinematic InstantiateCinematic(CinematicData data)
