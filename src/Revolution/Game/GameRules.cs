@@ -14,7 +14,7 @@ namespace Revolution.Game
 
         public override string ToString()
         {
-            return string.Format("{0} - {1}", (int)m_Min, (int)m_Max);
+            return string.Format("{0} - {1}", m_Min, m_Max);
         }
     }
 
@@ -77,7 +77,7 @@ namespace Revolution.Game
         /// XP scales with damage dealt, weighted by the receiver's CP and level against its max HP.
         /// A kill adds 5 XP per receiver level.
         /// </summary>
-        public static int EvaluateCombatXP(Revolution.Game.Unit.UnitInfo receiver, DamageInformation damageInfoPerformer)
+        public static int EvaluateCombatXP(UnitInfo receiver, DamageInformation damageInfoPerformer)
         {
             float averageReceiverHP = (receiver.CurrentStatus.m_CP + XP_LEVEL_MULTIPLIER * receiver.m_CurrentLevel) / receiver.m_CurrentAttributeSet.m_HpMax;
             int xpGained = Mathf.RoundToInt(averageReceiverHP * damageInfoPerformer.m_Damage);
@@ -94,7 +94,7 @@ namespace Revolution.Game
         /// A random share of max HP, rounded up, and never more than the missing HP. For example,
         /// max 100 and a roll of 0.6 gives 60, but with only 20 HP missing it returns 20.
         /// </summary>
-        public static int CalculateHeal(Revolution.Game.Unit.UnitInfo unitInfo)
+        public static int CalculateHeal(UnitInfo unitInfo)
         {
             var attributes = unitInfo.m_CurrentAttributeSet;
 
@@ -108,7 +108,7 @@ namespace Revolution.Game
         /// <summary>
         /// Uses the same formula and cap as CalculateHeal.
         /// </summary>
-        public static int CalculateRepair(Revolution.Game.Unit.UnitInfo unitInfo)
+        public static int CalculateRepair(UnitInfo unitInfo)
         {
             var attributes = unitInfo.m_CurrentAttributeSet;
 
@@ -122,7 +122,7 @@ namespace Revolution.Game
         /// Level 1 needs 350 XP, level 2 needs 800 and level 3 needs 1550. Other XP constants in
         /// this class are not used here.
         /// </summary>
-        public static int XpToLevelUp(Revolution.Game.Unit.UnitInfo unitInfo)
+        public static int XpToLevelUp(UnitInfo unitInfo)
         {
             return (int)(unitInfo.m_CurrentLevel * unitInfo.m_CurrentLevel * 150f + 200f);
         }
@@ -131,7 +131,7 @@ namespace Revolution.Game
         /// Support XP, plus a level bonus when the heal restored at least 50% of max HP. Levels 3
         /// and above all get the level 3 bonus.
         /// </summary>
-        public static int EvaluateHealXP(int supportAmount, Revolution.Game.Unit.UnitInfo receiver)
+        public static int EvaluateHealXP(int supportAmount, UnitInfo receiver)
         {
             float averageReceiverHP = receiver.CurrentStatus.m_CP / receiver.m_CurrentAttributeSet.m_HpMax;
             int xpGained = Mathf.RoundToInt(averageReceiverHP * supportAmount);
@@ -160,7 +160,7 @@ namespace Revolution.Game
         /// Same as EvaluateHealXP, but the bonus needs at least 85% of max HP restored, and the
         /// bonus values are smaller.
         /// </summary>
-        public static int EvaluateRepairXP(int supportAmount, Revolution.Game.Unit.UnitInfo receiver)
+        public static int EvaluateRepairXP(int supportAmount, UnitInfo receiver)
         {
             float averageReceiverHP = receiver.CurrentStatus.m_CP / receiver.m_CurrentAttributeSet.m_HpMax;
             int xpGained = Mathf.RoundToInt(averageReceiverHP * supportAmount);
