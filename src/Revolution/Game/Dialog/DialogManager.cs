@@ -98,8 +98,8 @@ namespace Revolution.Game.Dialog
 
             if (hasQueued)
             {
-                var descriptor = m_CurrentDialogs.Dequeue();
-                PlayDialogData(descriptor);
+                var queuedDialog = m_CurrentDialogs.Dequeue();
+                PlayDialogData(queuedDialog);
             }
 
         }

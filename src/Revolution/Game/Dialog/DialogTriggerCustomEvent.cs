@@ -7,7 +7,7 @@ namespace Revolution.Game.Dialog
     public class DialogTriggerCustomEvent : MonoBehaviour
     {
         public DialogDescriptor m_DialogDescriptor;
-        public Single m_Time;
+        public float m_Time;
 
         public event Action OnSubtitleStart;
         public event Action OnSubtitleFinished;
