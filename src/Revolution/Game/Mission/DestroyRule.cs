@@ -22,11 +22,11 @@ namespace Revolution.Game.Mission
 
             for (var i = 0; i < m_CombatController.EnemyTeam.AllUnitsAlive.Count; i++)
             {
-                var user = m_CombatController.EnemyTeam.AllUnitsAlive[i];
+                var unit = m_CombatController.EnemyTeam.AllUnitsAlive[i];
 
-                if (user.m_UnitInfo.m_Target)
+                if (unit.m_UnitInfo.m_Target)
                 {
-                    targetList.Add(user);
+                    targetList.Add(unit);
                 }
             }
             m_Targets = targetList;
@@ -53,12 +53,12 @@ namespace Revolution.Game.Mission
 
             for (var i = 0; i < m_CombatController.EnemyTeam.AllUnitsAlive.Count; i++)
             {
-                var user = m_CombatController.EnemyTeam.AllUnitsAlive[i];
+                var unit = m_CombatController.EnemyTeam.AllUnitsAlive[i];
                 // An auto with no pilot is skipped, so a target auto counts as killed once its
                 // pilot is gone.
-                if (user.IsAuto)
+                if (unit.IsAuto)
                 {
-                    var auto = user as AutoController;
+                    var auto = unit as AutoController;
                     if (auto != null && auto.m_Pilot == null)
                         continue;
                 }
