@@ -122,32 +122,32 @@ namespace Revolution.Game.Rewards {
         /// Takes its reward table from the latest mission won in the phase, not from the mission
         /// passed in.
         /// </summary>
-        public static void CalculateMissionRetakeReward(PlayerInfo playerInfo, MissionInfo m_MissionInfo, int enemiesToSort) {
+        public static void CalculateMissionRetakeReward(PlayerInfo playerInfo, MissionInfo playedMission, int enemiesToSort) {
             MissionInfo missionInfo = playerInfo.GetLatestMissionWondInPhase();
             
             if(missionInfo != null && missionInfo.m_Data) {
                 MissionData missionData = missionInfo.m_Data;
                 if (missionData) {
-                    RewardUnitsPerActData m_RewardData = missionData.m_RetakeRewardData;
+                    RewardUnitsPerActData rewardData = missionData.m_RetakeRewardData;
 
-                    RewardUnitRole[] m_UnitsToSort=m_RewardData.m_UnitsToSort;
-                    RewardUnitLevel[] m_UnitsLevelToSort=m_RewardData.m_UnitsLevelToSort;
+                    RewardUnitRole[] unitsToSort=rewardData.m_UnitsToSort;
+                    RewardUnitLevel[] unitsLevelToSort=rewardData.m_UnitsLevelToSort;
                     
                     // These are candidate role indices, used to avoid picking the same role twice;
                     // so no more units are given than the table has roles.
-                    List<int> idList = new List<int>(m_UnitsToSort.Length);
+                    List<int> idList = new List<int>(unitsToSort.Length);
 
-                    for (int i = 0; i < m_UnitsToSort.Length; ++i) {
+                    for (int i = 0; i < unitsToSort.Length; ++i) {
                         idList.Add(i);
                     }
 
                     for (int i = 0; i < enemiesToSort && i < idList.Count; i++) {
                         int randomIndex = UnityEngine.Random.Range(i, idList.Count);
                         int idToPop = idList[randomIndex];
-                        RewardUnitRole unitRole = m_UnitsToSort[idToPop];
+                        RewardUnitRole unitRole = unitsToSort[idToPop];
 
-                        int index = UnityEngine.Random.Range(0, m_UnitsLevelToSort.Length);
-                        RewardUnitLevel unitLevel = m_UnitsLevelToSort[index];
+                        int index = UnityEngine.Random.Range(0, unitsLevelToSort.Length);
+                        RewardUnitLevel unitLevel = unitsLevelToSort[index];
 
                         playerInfo.AddUnit(unitLevel.m_Level, unitRole.m_Role, unitRole.m_Team);
                         idList[randomIndex] = idList[i];
