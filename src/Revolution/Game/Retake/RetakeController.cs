@@ -153,8 +153,7 @@ namespace Revolution.Game.Retake {
                     m_SelectedMission.m_MissionState = Game.MissionSelection.MissionState.RETAKE; 
                     m_SelectedMission.m_RetakeLevel = GetRetakeLevel();
 
-                    var ui = m_MissionController.m_UiController;
-                    ui.RefreshMapAppearance();
+                    m_MissionController.m_UiController.RefreshMapAppearance();
 
                 }
                 DialogTriggerCustomEvent dialog = SortDialog();
