@@ -56,15 +56,15 @@ namespace Revolution.Game
             if (m_Pools[desiredObject].m_instance == null)
             {
                 var go = Resources.Load(m_Pools[desiredObject].m_path) as GameObject;
-                var UI = go.GetComponent<BaseInteractableController>();
-                var f = ObjectPool.CreatePool(UI);
-                f.transform.parent = gameObject.transform;
+                var prefab = go.GetComponent<BaseInteractableController>();
+                var pool = ObjectPool.CreatePool(prefab);
+                pool.transform.parent = gameObject.transform;
 
                 // ObjectPoolRes is a struct, so the dictionary entry is replaced whole. Setting a
                 // field on the indexer's copy would not compile.
                 m_Pools[desiredObject] = new ObjectPoolRes()
                 {
-                    m_instance = f,
+                    m_instance = pool,
                     m_path = m_Pools[desiredObject].m_path
                 };
                 // Records only the pools actually created, so Clear destroys just those.
