@@ -193,8 +193,8 @@ namespace Revolution.Game {
 
             // Always reports the ad as rewarded; the custom event that follows carries the mission
             // context.
-            UnityEngine.Analytics.AnalyticsEvent.AdComplete(true);
-            UnityEngine.Analytics.AnalyticsEvent.Custom("Ad_watched", param);
+            AnalyticsEvent.AdComplete(true);
+            AnalyticsEvent.Custom("Ad_watched", param);
 
             GameManager.Instance.FacebookManager.SendCustomEvent("fendabex_videoad_watch_complete", param);
         }

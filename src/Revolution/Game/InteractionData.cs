@@ -16,12 +16,12 @@ namespace Revolution.Game {
         /// <summary>
         /// Referência ao objeto que chama essas interações
         /// </summary>
-		internal Revolution.Game.Unit.UnitController m_Performer;
+		internal UnitController m_Performer;
         
         /// <summary>
         /// Referência ao objeto que recebe as interações
         /// </summary>
-		internal Revolution.Game.Map.TileController m_Receiver;
+		internal TileController m_Receiver;
         internal BattleData m_BattleDataPerformer;
         internal BattleData m_BattleDataReceiver;
         /// <summary>
