@@ -694,7 +694,7 @@ namespace Revolution.Game.Map
             }
 
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < PathFinder.DIRECTION_COUNT; i++)
             {
                 IntVector2 newPosition = tileToVerify.Position + this.m_PathFinder.m_DirectionModifier[i];
 
@@ -725,7 +725,7 @@ namespace Revolution.Game.Map
         {
             List<TileController> list = new List<TileController>();
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < PathFinder.DIRECTION_COUNT; i++)
             {
                 IntVector2 newPosition = tile.Position + this.m_PathFinder.m_DirectionModifier[i];
 
