@@ -21,7 +21,7 @@ namespace Revolution.Game.Map
         [MapSpawnUnitProperty(0, 16, false)]
         public string m_Role;
 
-        [MapSpawnUnitProperty(9, 15, false)]
+        [MapSpawnUnitProperty(EnemySpawnData.AUTO_START_INDEX, 15, false)]
         public string m_AutoType;
 
         public bool m_IsRandomRole;
