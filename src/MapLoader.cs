@@ -50,8 +50,7 @@ public class MapLoader : MonoBehaviour
         try
         {
             string jsonStr = File.ReadAllText(filePath);
-            JsonMapInfo configInfo = JsonUtility.FromJson<JsonMapInfo>(jsonStr);
-            return configInfo;
+            return JsonUtility.FromJson<JsonMapInfo>(jsonStr);
         }
         catch (Exception e)
         {
@@ -75,8 +74,7 @@ public class MapLoader : MonoBehaviour
             // entities.
             settings.DtdProcessing = DtdProcessing.Ignore;
             settings.XmlResolver = null;
-            XmlTilesetInfo tilesetInfo = serializer.Deserialize(XmlReader.Create(fs, settings)) as XmlTilesetInfo;
-            return tilesetInfo;
+            return serializer.Deserialize(XmlReader.Create(fs, settings)) as XmlTilesetInfo;
         }
         catch (Exception e)
         {
@@ -167,7 +165,7 @@ public class MapLoader : MonoBehaviour
                         }
                         item.Position = new IntVector2(x, y);
                         //rotation
-                        tile.transform.rotation = Quaternion.Euler(0, (float)tileType.group.properties[0].value, 0);
+                        tile.transform.rotation = Quaternion.Euler(0, tileType.group.properties[0].value, 0);
                         // Index only advances on success; any failure destroys the whole holder
                         // and returns, so no partial map is left.
                         index++;
