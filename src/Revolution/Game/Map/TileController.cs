@@ -173,8 +173,7 @@ namespace Revolution.Game.Map
         /// </summary>
         public float ManhattanDistance(TileController other)
         {
-            float value = IntVector2.ManhattanDistance(ref m_IntPosition, ref other.m_IntPosition);
-            return value;
+            return IntVector2.ManhattanDistance(ref m_IntPosition, ref other.m_IntPosition);
         }
     }
 }
