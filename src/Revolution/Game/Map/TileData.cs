@@ -37,11 +37,11 @@ namespace Revolution.Game.Map
 
         public TileData m_Data;
 
-        public TileInfo (TileData m_InitialTileData)
+        public TileInfo (TileData initialTileData)
         {
-            m_Data = m_InitialTileData;
-            m_MoveCost = m_InitialTileData.m_MoveCost;
-            m_ModifierSet = m_InitialTileData.m_ModifierSet;
+            m_Data = initialTileData;
+            m_MoveCost = initialTileData.m_MoveCost;
+            m_ModifierSet = initialTileData.m_ModifierSet;
             m_UnitsBuffing = new List<UnitController>();
         }
 
