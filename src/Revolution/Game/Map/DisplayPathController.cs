@@ -43,10 +43,10 @@ namespace Revolution.Game.Map
                 Vector3 posA = path[i].transform.position;
                 Vector3 posB = path[j].transform.position;
                 Vector3 diff = (posB - posA).normalized;
-                int len = j + 1;
-                if (len < path.Length)
+                int nextIndex = j + 1;
+                if (nextIndex < path.Length)
                 {
-                    Vector3 posC = path[len].transform.position;
+                    Vector3 posC = path[nextIndex].transform.position;
                     Vector3 diff2 = (posC - posB).normalized;
                     // A straight run gives a dot product of exactly 1 between the unit steps. Any
                     // turn makes this false, and so does any floating rounding on the normalized
@@ -56,7 +56,7 @@ namespace Revolution.Game.Map
                     {
                         // The tile just before the end gets the head piece, even when it is a
                         // turn.
-                        if(len == path.Length - 1)
+                        if(nextIndex == path.Length - 1)
                         {
                             InstatiateArrow(m_DirectionGuideLineHeadPrefab, posB, diff);
                             continue;
@@ -73,7 +73,7 @@ namespace Revolution.Game.Map
                     }
                     else
                     {
-                        if (len == path.Length - 1)
+                        if (nextIndex == path.Length - 1)
                         {
                             InstatiateArrow(m_DirectionGuideLineHeadPrefab, posB, diff);
                             continue;
@@ -83,9 +83,9 @@ namespace Revolution.Game.Map
                 }
                 else
                 {
-                    // Not reached while the loop stops at Length - 1, because len is then always
-                    // below Length.
-                    if (len == path.Length - 1)
+                    // Not reached while the loop stops at Length - 1, because nextIndex is then
+                    // always below Length.
+                    if (nextIndex == path.Length - 1)
                     {
                         InstatiateArrow(m_DirectionGuideLineHeadPrefab, posB, diff);
                         continue;
