@@ -214,9 +214,9 @@ namespace Revolution.Game.MissionSelection
 
             if (m_PlayerInfo.CurrentPhase.m_PhaseId == 2)
             {
-                // Phase 2 mission data starts 15 entries into m_missionDatas, so datas[i + 15]
-                // lines up with mission i.
-                extraIndex = 15;
+                // Phase 2 mission data follows the phase 1 missions in m_missionDatas, so
+                // datas[i + MAX_MISSIONS_PHASE] lines up with mission i.
+                extraIndex = GameRules.MAX_MISSIONS_PHASE;
             }
 
             if (GameManager.Instance.Cinematic != null)

@@ -76,8 +76,8 @@ namespace Revolution.UI.GameDeploy
             base.LoadData(unitInfo,type);
             ClearBonus();
             var experienceSplit = new System.Text.StringBuilder();
-            // Level 3 is treated as the cap, so there the XP shows "- / -" with a full bar.
-            if (unitInfo.m_CurrentLevel < 3)
+            // At the level cap the XP shows "- / -" with a full bar.
+            if (unitInfo.m_CurrentLevel < GameRules.MAX_LEVEL)
             {
                 int xpNextLvl = GameRules.XpToLevelUp(unitInfo);
                 m_ExperiencePoints.text = experienceSplit.AppendFormat(m_SplitText, unitInfo.m_CurrentXp, xpNextLvl).ToString();
