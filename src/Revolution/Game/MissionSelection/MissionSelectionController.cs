@@ -125,10 +125,8 @@ namespace Revolution.Game.MissionSelection
             for (int i = 0; i < allMissions.Length; i++)
             {
                 MissionInfo mission = allMissions[i];
-                // Despite its name, this flag is true when the mission differs from the latest
-                // mission played.
-                bool isSameMissionPlayedBefore = (latestMission != null && latestMission.m_MissionID != mission.m_MissionID);
-                if (isSameMissionPlayedBefore && mission.m_MissionState == MissionState.DONE)
+                bool differsFromLatest = (latestMission != null && latestMission.m_MissionID != mission.m_MissionID);
+                if (differsFromLatest && mission.m_MissionState == MissionState.DONE)
                 {
                     m_DoneMissionsIds.Add(mission.m_MissionID);
                 }
@@ -151,8 +149,7 @@ namespace Revolution.Game.MissionSelection
 
         public int GetRetakeLevel()
         {
-            int retakeLevel = RetakeSpawnRules.GetInstance().GetRetakeLevel(m_PlayerInfo.CurrentPhase.m_CurrentCP);
-            return retakeLevel;
+            return RetakeSpawnRules.GetInstance().GetRetakeLevel(m_PlayerInfo.CurrentPhase.m_CurrentCP);
         }
 
         void TriggerEvents()
