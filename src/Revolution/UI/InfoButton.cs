@@ -64,9 +64,9 @@ namespace Revolution.UI
             m_Button.onClick.RemoveListener(Click);
         }
 
-        private void ShowInfoIcon(SimpleEvent obj)
+        private void ShowInfoIcon(SimpleEvent simpleEvent)
         {
-            EncyclopediaEvent entryEvent = obj as EncyclopediaEvent;
+            EncyclopediaEvent entryEvent = simpleEvent as EncyclopediaEvent;
             if (entryEvent != null) m_EntryQueue.Enqueue(entryEvent.m_EntryId);
 
             // Only one routine runs at a time; a later unlock just joins the queue that routine is

@@ -465,9 +465,9 @@ namespace Revolution.Game.GameMenu
                 OnUnitDie(unit);
         }
 
-        private void OnActionStartToPerform(SimpleEvent obj)
+        private void OnActionStartToPerform(SimpleEvent simpleEvent)
         {
-            var actionEvent = obj as GameActions.ActionEvent;
+            var actionEvent = simpleEvent as GameActions.ActionEvent;
             // During enemy actions, the camera follows the end of the move path, or else the
             // performer. Towers are followed only when they do their attack action.
             if (actionEvent != null && actionEvent.m_Performer.m_UnitInfo.m_Alignment == Alignment.ENEMY)

@@ -88,7 +88,7 @@ namespace Revolution.Game.GameMenu
         /// <summary>
         /// Unsubscribes first so a later dialog cannot start the win cinematic a second time.
         /// </summary>
-        private void Win(DialogDescriptor obj)
+        private void Win(DialogDescriptor descriptor)
         {
             GameManager.Instance.DialogManager.OnDialogFinished -= Win;
             GameManager.Instance.Cinematic.TriggerEvent(CinematicController.EventType.WIN_LEVEL, m_MissionInfo.m_Data, () => StartCoroutine(WinRoutine()));
@@ -109,7 +109,7 @@ namespace Revolution.Game.GameMenu
             GameManager.Instance.SetState(new MissionSelection(true));
         }
 
-        private void PoliticianDied(DialogDescriptor obj)
+        private void PoliticianDied(DialogDescriptor descriptor)
         {
             GameManager.Instance.DialogManager.OnDialogFinished -= PoliticianDied;
             StartCoroutine(OsoRoutine());
@@ -151,7 +151,7 @@ namespace Revolution.Game.GameMenu
             m_DialogOnOsoAwaken.PlayDialog(0.5f);
         }
 
-        private void OsoAwaken(DialogDescriptor obj)
+        private void OsoAwaken(DialogDescriptor descriptor)
         {
             GameManager.Instance.DialogManager.OnDialogFinished -= OsoAwaken;
             m_CombatHUD.gameObject.SetActive(true);

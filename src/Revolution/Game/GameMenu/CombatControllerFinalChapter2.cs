@@ -18,7 +18,7 @@ namespace Revolution.Game.GameMenu
         public GameObject m_CreditsScreen;
         public GameObject m_BlackScreen;
 
-        private void Win(DialogDescriptor obj)
+        private void Win(DialogDescriptor descriptor)
         {
             GameManager.Instance.Cinematic.TriggerEvent(CinematicController.EventType.WIN_LEVEL, m_MissionInfo.m_Data, () =>
             {
@@ -33,7 +33,7 @@ namespace Revolution.Game.GameMenu
             });
         }
 
-        private void CallWinRoutine(DialogDescriptor obj)
+        private void CallWinRoutine(DialogDescriptor descriptor)
         {
             GameManager.Instance.DialogManager.OnDialogFinished -= CallWinRoutine;
             StartCoroutine(WinRoutine());

@@ -231,7 +231,7 @@ namespace Revolution.Game.MissionSelection
             TriggerEvents();
         }
 
-        private void EnableCombatActions(DialogDescriptor obj)
+        private void EnableCombatActions(DialogDescriptor descriptor)
         {
             m_Enable = true;
         }

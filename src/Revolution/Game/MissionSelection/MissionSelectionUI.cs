@@ -251,7 +251,7 @@ namespace Revolution.Game.MissionSelection
             }
         }
 
-        private void OnDialogFinished(DialogDescriptor obj)
+        private void OnDialogFinished(DialogDescriptor descriptor)
         {
             m_Enable = true;
         }
