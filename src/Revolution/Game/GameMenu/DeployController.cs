@@ -104,13 +104,13 @@ namespace Revolution.Game.GameMenu {
 
         #region Messages
         internal override void RegisterMessages() {
-            MessagingManager m_Manager = Singleton<MessagingManager>.Instance;
-            m_Manager.RegisterEvent ("UI", REFRESH_UNIT, RefreshUnitInGridDeploy);
+            MessagingManager manager = Singleton<MessagingManager>.Instance;
+            manager.RegisterEvent ("UI", REFRESH_UNIT, RefreshUnitInGridDeploy);
         }
 
         internal override void UnregisterMessages() {
-            MessagingManager m_Manager = Singleton<MessagingManager>.Instance;
-            m_Manager.UnregisterEvent ("UI", REFRESH_UNIT, RefreshUnitInGridDeploy);
+            MessagingManager manager = Singleton<MessagingManager>.Instance;
+            manager.UnregisterEvent ("UI", REFRESH_UNIT, RefreshUnitInGridDeploy);
         }
         #endregion
 

@@ -16,15 +16,15 @@ namespace Revolution.Game.GameMenu {
     public class MenuController : GameStateController {
 #region MessageHandling
         internal override void RegisterMessages() {
-            MessagingManager m_Manager = Singleton<MessagingManager>.Instance;
+            MessagingManager manager = Singleton<MessagingManager>.Instance;
 
-            m_Manager.RegisterEvent("Menu", MenuEvent.SLOT_SELECTED, OnSlotSelected);
+            manager.RegisterEvent("Menu", MenuEvent.SLOT_SELECTED, OnSlotSelected);
         }
 
         internal override void UnregisterMessages() {
-            MessagingManager m_Manager = Singleton<MessagingManager>.Instance;
+            MessagingManager manager = Singleton<MessagingManager>.Instance;
 
-            m_Manager.UnregisterEvent("Menu", MenuEvent.SLOT_SELECTED, OnSlotSelected);
+            manager.UnregisterEvent("Menu", MenuEvent.SLOT_SELECTED, OnSlotSelected);
         }
 #endregion MessageHandling
 

@@ -46,9 +46,9 @@ namespace Revolution.UI.GameDeploy
         {
             var newCardButton = newGO.GetComponent<DeployGridButton>();
             var oldCardButton = oldGO.GetComponent<DeployGridButton>();
-            UnitInfo drag = m_BeginUnitInfo;
-            UnitInfo drag2 = newCardButton.UnitInfo;
-            if(drag == null || drag.m_Data == null)
+            UnitInfo draggedUnit = m_BeginUnitInfo;
+            UnitInfo targetUnit = newCardButton.UnitInfo;
+            if(draggedUnit == null || draggedUnit.m_Data == null)
             {
                 return;
             }
@@ -61,12 +61,12 @@ namespace Revolution.UI.GameDeploy
             m_DeployUI.RemoveAt(oldCardButton.m_ID);
             m_DeployUI.RemoveAt(newCardButton.m_ID);
 
-            if (drag2 != null && drag2.m_Data != null)
+            if (targetUnit != null && targetUnit.m_Data != null)
             {
-                m_DeployUI.AddAt(oldCardButton.m_ID, drag2);
+                m_DeployUI.AddAt(oldCardButton.m_ID, targetUnit);
             }
 
-            m_DeployUI.AddAt(newCardButton.m_ID, drag);
+            m_DeployUI.AddAt(newCardButton.m_ID, draggedUnit);
 
             m_DeployController.ClearAndAddToDeploy();
             m_DeployController.ScrollToUnit(newCardButton.m_ID);

@@ -92,8 +92,8 @@ namespace Revolution.UI.GameDeploy
             if (UnitInfo.HasLevelUp()) SetState(State.LEVEL_UP);
             else if (m_InDeploy)
             {
-                UnitInfo selectedID =  m_DeployController.GetCurrentSelectedUnit();
-                if(selectedID != null && selectedID == UnitInfo) SetState(State.SELECTED);
+                UnitInfo selectedUnit =  m_DeployController.GetCurrentSelectedUnit();
+                if(selectedUnit != null && selectedUnit == UnitInfo) SetState(State.SELECTED);
                 else SetState(State.DEPLOYED);
                 MoveCardUp();
                 return;
