@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using TortaRia.Core;
 using TortaRia.Core.Messaging;
 using TortaRia.Core.Messaging.EventSystem;
@@ -326,7 +327,7 @@ namespace Revolution.Game.GameMenu {
             PhaseInfo phaseData = m_PlayerInfo.CurrentPhase;
             for (int i = 0; i < phaseData.m_UnitsAvailable.Count; i++) {
                 UnitInfo unitInfo = phaseData.m_UnitsAvailable[i];
-                if (lowerCP > unitInfo.CurrentStatus.m_CP && !System.Linq.Enumerable.Contains(deployInfos, unitInfo)) {
+                if (lowerCP > unitInfo.CurrentStatus.m_CP && !deployInfos.Contains(unitInfo)) {
                     lowerCP = (int)unitInfo.CurrentStatus.m_CP;
                 }
             }

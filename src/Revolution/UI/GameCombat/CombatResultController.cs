@@ -192,7 +192,7 @@ namespace Revolution.UI.GameCombat
                 // Skipped results fall through with no reward and leave the button disabled.
                 case UnityEngine.Advertisements.ShowResult.Failed:
                     {
-                        ToastMessage.ShowToast(LocalizationManager.GetTermTranslation("GeneralUI/txt_errorAd", true, 0, true, false, null, null));
+                        ToastMessage.ShowToast(LocalizationManager.GetTermTranslation("GeneralUI/txt_errorAd"));
                         m_AdButton.interactable = true;
                         break;
                     }

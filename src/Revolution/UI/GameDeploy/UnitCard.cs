@@ -218,7 +218,7 @@ namespace Revolution.UI.GameDeploy
 
             // Flips back to the front and then applies the selected talent. Back() runs the same
             // flip without a callback.
-            BackAnim(new Action(AcquireTalent));
+            BackAnim(AcquireTalent);
            
         }        
         void BackAnim(Action callback)
