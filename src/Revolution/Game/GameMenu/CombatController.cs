@@ -187,7 +187,7 @@ namespace Revolution.Game.GameMenu
 
         private void InitConditionalTriggers()
         {
-            var cts = GetComponents<Revolution.Game.Dialog.OnMissionGainedConditionalTriggerFork>();
+            var cts = GetComponents<OnMissionGainedConditionalTriggerFork>();
             foreach (var item in cts)
             {
                 item.Init();
@@ -389,7 +389,7 @@ namespace Revolution.Game.GameMenu
 
         #region Start Level
 
-        private IEnumerator SetupCameraAndCombatUIController(System.Action callback)
+        private IEnumerator SetupCameraAndCombatUIController(Action callback)
         {
             m_MainScene = SceneManager.GetActiveScene();
             m_CameraController.Setup(m_MapController.m_Width, m_MapController.m_Height, m_MainScene, m_MissionInfo.m_Data.m_ActData.m_ActionTransitionMaterial);
@@ -1535,7 +1535,7 @@ namespace Revolution.Game.GameMenu
                         m_InteractionData.m_Receiver = currentClickedInteractable.m_Tile;
                         if (currentClickedInteractable.m_Tile.m_CurrentAction != null)
                         {
-                            OnUnitInteraction(new TortaRia.Core.Messaging.EventSystem.SimpleEvent(m_InteractionData));
+                            OnUnitInteraction(new SimpleEvent(m_InteractionData));
                         }
                         else
                         {

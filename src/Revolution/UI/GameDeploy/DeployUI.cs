@@ -59,7 +59,7 @@ namespace Revolution.UI.GameDeploy
         private PlayerInfo m_PlayerInfo;
         private bool m_UnitListIn;
         private bool m_ExitPopUpIn;
-        private DG.Tweening.Tweener m_ScrollTween;
+        private Tweener m_ScrollTween;
 
         /// <summary>
         /// The drag button gets id -1 so it never matches a grid index.
@@ -320,7 +320,7 @@ namespace Revolution.UI.GameDeploy
                 UnitTypeToggle toggle = m_Toggles[i];
                 // Ordinal match, so role names must match case exactly; every other toggle is
                 // deselected.
-                if (toggle.m_Role.Equals(role, System.StringComparison.Ordinal))
+                if (toggle.m_Role.Equals(role, StringComparison.Ordinal))
                 {
                     toggle.Select();
                 }

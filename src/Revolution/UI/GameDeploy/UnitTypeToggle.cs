@@ -13,7 +13,7 @@ namespace Revolution.UI.GameDeploy
         [SerializeField]
         private string m_LocalizedTerm;
         private Toggle m_Toggle;
-        public Revolution.Game.GameMenu.DeployController m_DeployController;
+        public DeployController m_DeployController;
 
         [Header("Toggle Images")]
         public Sprite m_Highlight;
