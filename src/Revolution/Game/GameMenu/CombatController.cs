@@ -187,7 +187,7 @@ namespace Revolution.Game.GameMenu
 
         private void InitConditionalTriggers()
         {
-            var cts = GetComponents<Revolution.Game.Dialog.OnMissionGainedConditionalTriggerFork>();
+            var cts = GetComponents<OnMissionGainedConditionalTriggerFork>();
             foreach (var item in cts)
             {
                 item.Init();
@@ -389,7 +389,7 @@ namespace Revolution.Game.GameMenu
 
         #region Start Level
 
-        private IEnumerator SetupCameraAndCombatUIController(System.Action callback)
+        private IEnumerator SetupCameraAndCombatUIController(Action callback)
         {
             m_MainScene = SceneManager.GetActiveScene();
             m_CameraController.Setup(m_MapController.m_Width, m_MapController.m_Height, m_MainScene, m_MissionInfo.m_Data.m_ActData.m_ActionTransitionMaterial);
@@ -465,9 +465,9 @@ namespace Revolution.Game.GameMenu
                 OnUnitDie(unit);
         }
 
-        private void OnActionStartToPerform(SimpleEvent obj)
+        private void OnActionStartToPerform(SimpleEvent simpleEvent)
         {
-            var actionEvent = obj as GameActions.ActionEvent;
+            var actionEvent = simpleEvent as GameActions.ActionEvent;
             // During enemy actions, the camera follows the end of the move path, or else the
             // performer. Towers are followed only when they do their attack action.
             if (actionEvent != null && actionEvent.m_Performer.m_UnitInfo.m_Alignment == Alignment.ENEMY)
@@ -1535,7 +1535,7 @@ namespace Revolution.Game.GameMenu
                         m_InteractionData.m_Receiver = currentClickedInteractable.m_Tile;
                         if (currentClickedInteractable.m_Tile.m_CurrentAction != null)
                         {
-                            OnUnitInteraction(new TortaRia.Core.Messaging.EventSystem.SimpleEvent(m_InteractionData));
+                            OnUnitInteraction(new SimpleEvent(m_InteractionData));
                         }
                         else
                         {

@@ -125,10 +125,8 @@ namespace Revolution.Game.MissionSelection
             for (int i = 0; i < allMissions.Length; i++)
             {
                 MissionInfo mission = allMissions[i];
-                // Despite its name, this flag is true when the mission differs from the latest
-                // mission played.
-                bool isSameMissionPlayedBefore = (latestMission != null && latestMission.m_MissionID != mission.m_MissionID);
-                if (isSameMissionPlayedBefore && mission.m_MissionState == MissionState.DONE)
+                bool differsFromLatest = (latestMission != null && latestMission.m_MissionID != mission.m_MissionID);
+                if (differsFromLatest && mission.m_MissionState == MissionState.DONE)
                 {
                     m_DoneMissionsIds.Add(mission.m_MissionID);
                 }
@@ -151,8 +149,7 @@ namespace Revolution.Game.MissionSelection
 
         public int GetRetakeLevel()
         {
-            int retakeLevel = RetakeSpawnRules.GetInstance().GetRetakeLevel(m_PlayerInfo.CurrentPhase.m_CurrentCP);
-            return retakeLevel;
+            return RetakeSpawnRules.GetInstance().GetRetakeLevel(m_PlayerInfo.CurrentPhase.m_CurrentCP);
         }
 
         void TriggerEvents()
@@ -214,9 +211,9 @@ namespace Revolution.Game.MissionSelection
 
             if (m_PlayerInfo.CurrentPhase.m_PhaseId == 2)
             {
-                // Phase 2 mission data starts 15 entries into m_missionDatas, so datas[i + 15]
-                // lines up with mission i.
-                extraIndex = 15;
+                // Phase 2 mission data follows the phase 1 missions in m_missionDatas, so
+                // datas[i + MAX_MISSIONS_PHASE] lines up with mission i.
+                extraIndex = GameRules.MAX_MISSIONS_PHASE;
             }
 
             if (GameManager.Instance.Cinematic != null)
@@ -234,7 +231,7 @@ namespace Revolution.Game.MissionSelection
             TriggerEvents();
         }
 
-        private void EnableCombatActions(DialogDescriptor obj)
+        private void EnableCombatActions(DialogDescriptor descriptor)
         {
             m_Enable = true;
         }

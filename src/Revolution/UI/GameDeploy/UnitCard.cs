@@ -92,8 +92,8 @@ namespace Revolution.UI.GameDeploy
             if (UnitInfo.HasLevelUp()) SetState(State.LEVEL_UP);
             else if (m_InDeploy)
             {
-                UnitInfo selectedID =  m_DeployController.GetCurrentSelectedUnit();
-                if(selectedID != null && selectedID == UnitInfo) SetState(State.SELECTED);
+                UnitInfo selectedUnit =  m_DeployController.GetCurrentSelectedUnit();
+                if(selectedUnit != null && selectedUnit == UnitInfo) SetState(State.SELECTED);
                 else SetState(State.DEPLOYED);
                 MoveCardUp();
                 return;
@@ -218,7 +218,7 @@ namespace Revolution.UI.GameDeploy
 
             // Flips back to the front and then applies the selected talent. Back() runs the same
             // flip without a callback.
-            BackAnim(new Action(AcquireTalent));
+            BackAnim(AcquireTalent);
            
         }        
         void BackAnim(Action callback)
