@@ -40,20 +40,20 @@ namespace Revolution.Utils
         /// Blank lines with no text so far are skipped, and metadata set before them carries into
         /// the next entry.
         /// </summary>
-        public static List<SubRipParser.SubtitleLine> Parse(string text)
+        public static List<SubtitleLine> Parse(string text)
         {
-            List<SubRipParser.SubtitleLine> list = new List<SubRipParser.SubtitleLine>();
+            List<SubtitleLine> subtitles = new List<SubtitleLine>();
             using (StringReader stringReader = new StringReader(text))
             {
-                string text2;
-                var sub = new SubRipParser.SubtitleLine();
-                while ((text2 = stringReader.ReadLine()) != null)
+                string line;
+                var sub = new SubtitleLine();
+                while ((line = stringReader.ReadLine()) != null)
                 {
-                    text2 = text2.Trim();
-                    var m = Regex.Match(text2, regexMacthName);
+                    line = line.Trim();
+                    var m = Regex.Match(line, regexMacthName);
                     if (m.Success)
                     {
-                        string[] names = text2.Split(new char[] { regexSplitNamesCharacter });
+                        string[] names = line.Split(new char[] { regexSplitNamesCharacter });
                         sub.m_CharacterName = Regex.Replace(names[0], regexReplaceName, string.Empty);
                         if (names.Length > 1)
                         {
@@ -76,25 +76,25 @@ namespace Revolution.Utils
                     }
                     else
                     {
-                        sub.m_Subtitle += text2;
+                        sub.m_Subtitle += line;
                     }
-                    if (text2.Equals(string.Empty))
+                    if (line.Equals(string.Empty))
                     {
                         if (string.IsNullOrEmpty(sub.m_Subtitle))
                         {
                             continue;
                         }
-                        list.Add(sub);
-                        sub = new SubRipParser.SubtitleLine();
+                        subtitles.Add(sub);
+                        sub = new SubtitleLine();
                     }
                 }
                 // Keeps the last entry when the text has no closing blank line.
                 if (!string.IsNullOrEmpty(sub.m_Subtitle))
                 {
-                    list.Add(sub);
+                    subtitles.Add(sub);
                 }
             }
-            return list;
+            return subtitles;
         }
     }
 }
