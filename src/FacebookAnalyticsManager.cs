@@ -102,11 +102,11 @@ public class FacebookAnalyticsManager : MonoBehaviour {
     /// Each event is logged with a value of 1.0. When the SDK is not initialized the call does
     /// nothing, silently.
     /// </summary>
-    private void LogEvent(string levelName, Dictionary<string, object> param)
+    private void LogEvent(string eventName, Dictionary<string, object> param)
     {
         if (this.m_IsInitialized)
         {
-            FB.LogAppEvent(levelName, 1.0f, param);
+            FB.LogAppEvent(eventName, 1.0f, param);
         }
     }
 }
