@@ -49,9 +49,7 @@ namespace TortaRia.Core.Save
             {
                 string json = File.ReadAllText(fullPath);
 
-                T t = JsonConvert.DeserializeObject<T>(json, Settings);
-
-                return t;
+                return JsonConvert.DeserializeObject<T>(json, Settings);
             }
             else
             {
