@@ -126,17 +126,14 @@ namespace Revolution.Core
         /// </summary>
         private AxisDirection DetectWidth(Vector2 currentMousePosition, Vector2 lastMousePosition, float minWidth, out Vector2 width)
         {
-            Vector2 _width = currentMousePosition - lastMousePosition;
-            width = _width;
-
-            AxisDirection currentUpAxis = AxisDirection.NONE;
+            width = currentMousePosition - lastMousePosition;
 
             if (width.magnitude >= minWidth)
             {
                 return AxisDirection.UP;
             }
 
-            return currentUpAxis;
+            return AxisDirection.NONE;
         }
 
         private void CalculateDirection(Vector2 dragDirection, ref AxisDirection direction)
