@@ -74,11 +74,11 @@ namespace Revolution.Art
             m_BlendOffsetZ += m_AdjustedZ;
 
             // Packed as (X.x, X.y, Z.x, Z.y) so one global vector carries both axes.
-            Vector4 finalTexture = new Vector4(m_BlendOffsetX.x, m_BlendOffsetX.y, m_BlendOffsetZ.x, m_BlendOffsetZ.y);
+            Vector4 blendOffset = new Vector4(m_BlendOffsetX.x, m_BlendOffsetX.y, m_BlendOffsetZ.x, m_BlendOffsetZ.y);
 
             Shader.SetGlobalColor("_BlendColor", m_BlendColor);
             Shader.SetGlobalFloat("_BlendFalloff", m_BlendFalloff);
-            Shader.SetGlobalVector("_BlendOffset", finalTexture);
+            Shader.SetGlobalVector("_BlendOffset", blendOffset);
         }
     }
 }
