@@ -25,7 +25,7 @@ public class AdjustCameraOrtoSize : MonoBehaviour {
         // second delay.
         while( Application.isPlaying)
         {
-            float aspect = (float)Screen.width / (float)Screen.height;
+            float aspect = (float)Screen.width / Screen.height;
 
             // Reference 16:9 (1.777) at size 5, screen 4:3 (1.333): 5 × 1.777 / 1.333 ≈ 6.67. A
             // narrower screen gives a larger size.

@@ -44,6 +44,6 @@ public class AttackData
     /// </summary>
     public void CalcHpPercent()
     {
-        m_HpPercent = (float)m_HP / (float)m_HpMax;
+        m_HpPercent = (float)m_HP / m_HpMax;
     }
 }
