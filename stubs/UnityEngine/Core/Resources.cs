@@ -103,26 +103,26 @@ namespace UnityEngine
 
         private static Object LoadFile(string path, Type type)
         {
-            string json = Path.Combine(Folder, path + ".json");
-            string text = null;
+            string jsonFile = Path.Combine(Folder, path + ".json");
+            string textFile = null;
             foreach (string ext in new[] { ".txt", ".srt", ".bytes", ".xml", ".json" })
             {
                 if (File.Exists(Path.Combine(Folder, path + ext)))
                 {
-                    text = Path.Combine(Folder, path + ext);
+                    textFile = Path.Combine(Folder, path + ext);
                     break;
                 }
             }
-            if (type == typeof(TextAsset) && text != null)
+            if (type == typeof(TextAsset) && textFile != null)
             {
-                return new TextAsset(File.ReadAllText(text)) { name = Path.GetFileName(path) };
+                return new TextAsset(File.ReadAllText(textFile)) { name = Path.GetFileName(path) };
             }
-            if (File.Exists(json) && typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+            if (File.Exists(jsonFile) && typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
             {
                 ScriptableObject asset = (ScriptableObject)Activator.CreateInstance(type, true);
                 asset.name = Path.GetFileName(path);
                 Cloner.InitSerializedDefaults(asset);
-                JsonUtility.FromJsonOverwrite(File.ReadAllText(json), asset);
+                JsonUtility.FromJsonOverwrite(File.ReadAllText(jsonFile), asset);
                 EngineLoop.CallMessage(asset, "Awake");
                 EngineLoop.CallMessage(asset, "OnEnable");
                 return asset;
