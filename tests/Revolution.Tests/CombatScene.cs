@@ -1,6 +1,6 @@
 // CombatScene: a battle built from the game's real components and entered as the game enters it.
 //
-// API (kept stable; other helpers use it):
+// API:
 //   var setup = new CombatScene.Setup();          // an 8x8 map of plain tiles, deploy block at (1,3)
 //   setup.Walls.Add((x, y));                      // impassable tiles (TileData move cost -1)
 //   setup.Terrain[(x, y)] = tileData;             // other terrain (e.g. with m_ModifierSet)
@@ -177,8 +177,7 @@ namespace Revolution.Tests
             /// <summary>The DisplayType a tile is drawn with, read off its material.</summary>
             public DisplayType Shown(TileController tile)
             {
-                int i = Array.IndexOf(Materials.m_Materials, tile.m_TileGrassMesh.sharedMaterial);
-                return (DisplayType)i;
+                return (DisplayType)Array.IndexOf(Materials.m_Materials, tile.m_TileGrassMesh.sharedMaterial);
             }
 
             public void Tap(Component target)
@@ -696,7 +695,7 @@ namespace Revolution.Tests
             }
             for (Type t = c.GetType(); t != null && t.Assembly == typeof(GameManager).Assembly; t = t.BaseType)
             {
-                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                foreach (var f in t.GetFields(Flags))
                 {
                     bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
                     if (!serialized || f.IsDefined(typeof(NonSerializedAttribute), false))
