@@ -178,7 +178,7 @@ namespace Revolution.Tests
             Assert.Equal(DisplayType.Selected, b.Shown(b.Tile(6, 0)));
             NoErrors();
         }
-    
+
         [Fact]
         public void AMoveWalksThePathTileByTileAndEndsWithTheTilesModifiers()
         {
@@ -525,5 +525,5 @@ namespace Revolution.Tests
             Assert.Equal(10, other.m_UnitInfo.m_CurrentAttributeSet.m_HpCurrent);
             NoErrors();
         }
-}
+    }
 }
